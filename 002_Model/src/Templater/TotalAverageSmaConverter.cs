@@ -1,0 +1,51 @@
+namespace Model.Templater {
+    using Infrastructure;
+    using Model;
+    using Model.DatabaseObjects;
+    using Model.InitConfigurations;
+    using Model.Profiles;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows.Data;
+    /// <summary>
+    /// Averages seven indicators over the bound rows into one summary line, each to two decimals.
+    /// </summary>
+    public class TotalAverageSmaConverter : IValueConverter {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
+            // A value that is not a sequence of objects shows "$0.00" instead of the summary.
+            var value1 = value as IEnumerable<object>;
+            if (value1 == null) { return "$0.00"; }
+            var cleanProfitcompare = new List<decimal>();
+            var incomecompare = new List<decimal>();
+            var quanyibi = new List<decimal>();
+            var jingyilv = new List<decimal>();
+            var maolilv = new List<decimal>();
+            var yingyelirunlv = new List<decimal>();
+            var jinglirunlv = new List<decimal>();
+            foreach (var obj in value1) {
+                // Every item must be a DatabaseObject_StockSma or the cast throws.
+                cleanProfitcompare.Add(((DatabaseObject_StockSma)obj).CleanProfitCompare);
+                incomecompare.Add(((DatabaseObject_StockSma)obj).IncomeCompare);
+                quanyibi.Add(((DatabaseObject_StockSma)obj).QuanYiBi);
+                jingyilv.Add(((DatabaseObject_StockSma)obj).JingYiLv);
+                maolilv.Add(((DatabaseObject_StockSma)obj).MaoLiLv);
+                yingyelirunlv.Add(((DatabaseObject_StockSma)obj).YingYeLiRunLv);
+                jinglirunlv.Add(((DatabaseObject_StockSma)obj).JingLiRunLv);
+                }
+            // Average on an empty list throws, so the bound collection must have at least one row;
+            // e.g. 1.5 and 2.5 give "2.00".
+            return "利润同比" + string.Format("{0:N2}", System.Convert.ToDecimal(cleanProfitcompare.Average()))
+                 + "｜收入同比" + string.Format("{0:N2}", System.Convert.ToDecimal(incomecompare.Average()))
+                 + "｜权益比" + string.Format("{0:N2}", System.Convert.ToDecimal(quanyibi.Average()))
+                 + "｜净益率" + string.Format("{0:N2}", System.Convert.ToDecimal(jingyilv.Average()))
+                 + "｜毛利率" + string.Format("{0:N2}", System.Convert.ToDecimal(maolilv.Average()))
+                 + "｜营业利润率" + string.Format("{0:N2}", System.Convert.ToDecimal(yingyelirunlv.Average()))
+                 + "｜净利润率" + string.Format("{0:N2}", System.Convert.ToDecimal(jinglirunlv.Average()));
+            }
+        public object ConvertBack(object value, Type targetType, object parameter,
+                                     System.Globalization.CultureInfo culture) {
+            throw new NotSupportedException();
+            }
+        }
+    }

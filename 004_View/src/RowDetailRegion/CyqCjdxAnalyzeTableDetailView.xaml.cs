@@ -1,0 +1,59 @@
+using Infrastructure.Behaviors;
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using ViewModel.RowDetailRegion;
+
+namespace View.RowDetailRegion
+{
+    /// <summary>
+    /// CyqCjdxAnalyzeTableDetailView.xaml 的交互逻辑
+    /// </summary>
+    [ViewExport("CyqCjdxAnalyzeTableDetailView"), PartCreationPolicy(CreationPolicy.Shared)]
+    public partial class CyqCjdxAnalyzeTableDetailView : UserControl
+    {
+        /// <summary>
+        /// Set on Loaded, so it stays null until the view is first shown in a window.
+        /// </summary>
+        private Window parentWindow;
+        public CyqCjdxAnalyzeTableDetailView()
+        {
+            InitializeComponent();
+            Loaded += CyqCjdxAnalyzeTableDetailView_Loaded;
+        }
+
+        #region 属性方法
+        /// <summary>
+        /// Heading text for the hosting popup; it is the same string as
+        /// CyqSmaAnalyzeTableDetailView's title.
+        /// </summary>
+        public string Title
+        {
+            get
+            {
+                return "筹码集中度分析表";
+            }
+        }
+
+        /// <summary>
+        /// MEF imports the view model, and this setter is the only way the DataContext is assigned.
+        /// </summary>
+        [Import]
+        private CyqCjdxAnalyzeTableDetailViewModel ViewModel
+        {
+            set { DataContext = value; }
+        }
+        #endregion
+        #region 事件处理   
+        /// <summary>
+        /// Window.GetWindow walks up from Parent, so the view must already be inside a window when
+        /// Loaded fires.
+        /// </summary>
+        private void CyqCjdxAnalyzeTableDetailView_Loaded(object sender, RoutedEventArgs e)
+        {
+            //PART 2 - Get access to the parent window
+            parentWindow = Window.GetWindow(this.Parent);
+        }
+        #endregion 事件处理
+    }
+}

@@ -1,0 +1,79 @@
+using Infrastructure.Behaviors;
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using ViewModel.RowDetailRegion;
+
+namespace View.RowDetailRegion
+{
+    /// <summary>
+    /// DataAnalyzeSmaDetailView.xaml 的交互逻辑
+    /// </summary>
+    [ViewExport("DataAnalyzeSmaDetailView"), PartCreationPolicy(CreationPolicy.Shared)]
+    public partial class DataAnalyzeSmaDetailView : UserControl
+    {
+        /// <summary>
+        /// Stays null until Loaded; a key press before that point would have no window to close.
+        /// </summary>
+        private Window parentWindow;
+        public DataAnalyzeSmaDetailView()
+        {
+            InitializeComponent();
+            // The Loaded handler subscribes to PreviewKeyDown, so each further Loaded adds another
+            // subscription.
+            Loaded += WarningDetailView_Loaded;
+        }
+
+        #region 属性方法
+        public string Title
+        {
+            get
+            {
+                return "数据分析";
+            }
+        }
+
+        [Import]
+        private DataAnalyzeSmaDetailViewModel ViewModel
+        {
+            set { DataContext = value; }
+        }
+        #endregion
+        #region 事件处理   
+        private void WarningDetailView_Loaded(object sender, RoutedEventArgs e)
+        {
+            //PART 2 - Get access to the parent window
+            parentWindow = Window.GetWindow(this.Parent);
+
+            PreviewKeyDown+= DataAnalyzeDetailView_PreviewKeyDown;
+        }
+
+        /// <summary>
+        /// PreviewKeyDown tunnels, so Escape reaches this view before any focused child control can
+        /// handle it.
+        /// </summary>
+        private void DataAnalyzeDetailView_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Escape)
+            {
+                parentWindow.Close();
+            }
+        }
+
+
+
+        /// <summary>
+        /// Nothing in this file attaches this handler to parentWindow.Closed, so it runs only if it
+        /// is subscribed elsewhere.
+        /// </summary>
+        private void ParentWindow_Closed(object sender, System.EventArgs e)
+        {
+            lowhost = null;
+        }
+
+
+
+        #endregion 事件处理
+    }
+}
