@@ -31,7 +31,7 @@ namespace WcfClient
         public static string sessionId = "";
         private static readonly object lockObj = new object();
         public static NetTcpBinding tcpBinding = new NetTcpBinding() { Name = "duplexnetTcpBinding", ListenBacklog = int.MaxValue, MaxBufferPoolSize = long.MaxValue, MaxConnections = 1000, MaxBufferSize = int.MaxValue, MaxReceivedMessageSize = int.MaxValue, CloseTimeout = TimeSpan.FromMinutes(5), OpenTimeout = TimeSpan.FromSeconds(30), ReceiveTimeout = TimeSpan.FromMinutes(5), SendTimeout = TimeSpan.FromSeconds(60), PortSharingEnabled = true, TransactionFlow = false, TransferMode = TransferMode.Buffered, TransactionProtocol = TransactionProtocol.OleTransactions, HostNameComparisonMode = HostNameComparisonMode.StrongWildcard, ReaderQuotas = XmlDictionaryReaderQuotas.Max, Security = new NetTcpSecurity() { Mode = SecurityMode.None, Message = new MessageSecurityOverTcp() { ClientCredentialType = MessageCredentialType.None }, Transport = new TcpTransportSecurity() { ClientCredentialType = TcpClientCredentialType.None, ProtectionLevel = System.Net.Security.ProtectionLevel.None } } };
-        public static EndpointAddress endpointAddress = new EndpointAddress($"net.tcp://203.0.113.10:50025/DatabaseObjectService");
+        public static EndpointAddress endpointAddress = new EndpointAddress($"net.tcp://{Settings.ServerAddress}:50025/DatabaseObjectService");
 
         /// <summary>
         /// 获取服务器时间

@@ -158,7 +158,7 @@ namespace WcfClient
         /// <returns></returns>
         public static bool IsConnectedToInternet
         {
-            get { return Ping("203.0.113.10"); }
+            get { return Ping(Settings.ServerAddress); }
         }
 
         /// <summary>
