@@ -71,8 +71,8 @@ namespace Model
         }
 
         /// <summary>
-        /// Nothing in GetTableInfo sets TableSchema, so tables it lists report false here until the
-        /// schema is assigned separately.
+        /// GetTableInfo sets TableSchema to the database it lists, which the search page then uses
+        /// as the database to search; a freshly constructed instance reports false.
         /// </summary>
         public bool IsLoad() {
             if (!StringHelper.IsNullOrWhiteSpace(tableSchema))
@@ -110,6 +110,7 @@ namespace Model
                 {
                     DatabaseObject_TableInfo obj = new DatabaseObject_TableInfo();
                     obj.TableName = TableItems[i]["table_name"];
+                    obj.TableSchema = dbName;
 
                     // The name goes into a quoted regclass literal under public, matching the
                     // schema filter above. A table with no comment leaves TableComment unset.

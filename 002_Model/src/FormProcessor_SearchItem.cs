@@ -1,12 +1,8 @@
 using Infrastructure.Attribute;
 using Model.DatabaseObjects;
-using Model.Froms;
-using Model.Froms.Model.Froms;
 using Model.Profiles;
-using Model.SmallCollections;
 using System;
 using System.Collections.Generic;
-using static Model.Froms.FormProcessor_Manage;
 
 namespace Model
 {

@@ -79,7 +79,7 @@ namespace Model
                 {
                     _properties[result[_keyField]] = new Dictionary<string, string>() { { "value", "" }, { "action", ACTION_INSERT } };
 
-                    unSet(_keyField);
+                    unSet(result[_keyField]);
                 }
             }
         }
@@ -168,7 +168,7 @@ namespace Model
             foreach (var kvp in _properties)
             {
                 //Insert/update filters
-                Dictionary<string, string> filters = _filters;
+                Dictionary<string, string> filters = new Dictionary<string, string>(_filters);
 
                 if (filters.ContainsKey(_keyField))
                 {
@@ -255,7 +255,7 @@ namespace Model
             foreach (var kvp in _properties)
             {
                 //Filters
-                Dictionary<string, string> filters = _filters;
+                Dictionary<string, string> filters = new Dictionary<string, string>(_filters);
 
                 if (filters.ContainsKey(_keyField))
                 {

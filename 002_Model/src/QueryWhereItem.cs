@@ -57,11 +57,11 @@ namespace Model
                 return query;
             }
             this.value = String.Join(",", validItems);
-            if (type == "int")
+            if (type == "int" || type == "long")
             {
                 foreach (string item in validItems)
                 {
-                    if (!int.TryParse(item, out int n) && this.Symbol != "IS NULL" && this.Symbol != "IS NOT NULL")
+                    if (!long.TryParse(item, out long n) && this.Symbol != "IS NULL" && this.Symbol != "IS NOT NULL")
                     {
                         ShowMessageHeader.ShowMessage(message, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, "提示信息",true);
                         return query;
@@ -115,6 +115,7 @@ namespace Model
             switch (type)
             {
                 case "int":
+                case "long":
                 case "float":
                 case "double":
                 case "decimal":
@@ -429,6 +430,7 @@ namespace Model
             switch (this.tableColumnInfo.DataType)
             {
                 case "int":
+                case "long":
                 case "float":
                 case "double":
                 case "decimal":

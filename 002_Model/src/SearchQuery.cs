@@ -1,6 +1,5 @@
 using ChartControls;
 using Infrastructure;
-using Infrastructure.Util;
 using Microsoft.Practices.Prism.ViewModel;
 using Model.DatabaseObjects;
 using Model.Profiles;

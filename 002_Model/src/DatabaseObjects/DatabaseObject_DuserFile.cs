@@ -10,7 +10,7 @@ namespace Model.DatabaseObjects
 	/// Row in dusers_files for a file attached to a duser; the stored file lives on the server
 	/// under the row's id, not under Filename.
 	/// </summary>
-	public class DatabaseObject_DuserFile : DatabaseObject
+	public partial class DatabaseObject_DuserFile : DatabaseObject
 	{
 		public const string TABLE_NAME = "dusers_files";
 		/// <summary>
@@ -32,6 +32,11 @@ namespace Model.DatabaseObjects
 			add("note", "text", "");
 			// Default creation time is taken when the object is built, not when the row is saved.
 			add("ts_created", "datetime", UnixTimeConverter.CurrentTimeStamp.ToString("yyyy-MM-dd HH:mm:ss"));
+			add("ts_create", "datetime", WcfClient.UnixTimeConverter.CurrentTimeStamp.ToString("yyyy-MM-dd HH:mm:ss"));
+
+			// Only the name and the path text are stored. Deleting the row does not touch any file
+			// at that path.
+			add("filepath", "chr", "");
 		}
     
         [CnColumnName("主表")]

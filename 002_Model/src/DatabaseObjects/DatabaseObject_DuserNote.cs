@@ -10,7 +10,7 @@ namespace Model.DatabaseObjects
 	/// Row in dusers_notes for a plain note on a duser, with no stored file and no insert or delete
 	/// hooks.
 	/// </summary>
-	public class DatabaseObject_DuserNote : DatabaseObject
+	public partial class DatabaseObject_DuserNote : DatabaseObject
 	{
 		public const string TABLE_NAME = "dusers_notes";
 
@@ -28,6 +28,10 @@ namespace Model.DatabaseObjects
 			// The default time is fixed when the object is created, so an object built early and
 			// saved later keeps the earlier time.
 			add("ts_created", "datetime", UnixTimeConverter.CurrentTimeStamp.ToString("yyyy-MM-dd HH:mm:ss"));
+
+			// ts_create defaults to an empty string, unlike the file record, so reading Ts_create
+			// before it is set makes DateTime.Parse throw.
+			add("ts_create", "datetime", "");
 		}
     
         [CnColumnName("主表")]

@@ -1,7 +1,5 @@
 using Infrastructure;
-using Model.Dao;
 using Model.Profiles;
-using Model.Ue;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

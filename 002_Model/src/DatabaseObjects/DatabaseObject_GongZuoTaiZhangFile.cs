@@ -1,5 +1,3 @@
-using Model.Dao;
-using Model.Ue;
 using System;
 using System.Collections.Generic;
 using WcfClient;
@@ -117,14 +115,14 @@ namespace Model.DatabaseObjects
         {
             string tmpPath = TmpPath();
             // The final server path is named by the new file_id, which exists only after the
-            // insert. File id 42 ends in .../shiwutaizhang/42.
-            return tmpPath != null && NetTcpDatabaseObjectsClient.MoveFile(tmpPath, "/var/www/evdenex/publicdocuments/uploaded-files/desktop/file/shiwutaizhang/" + GetId.ToString());
+            // insert. File id 42 ends in .../gongzuotaizhang/42.
+            return tmpPath != null && NetTcpDatabaseObjectsClient.MoveFile(tmpPath, "/var/www/evdenex/publicdocuments/uploaded-files/desktop/file/gongzuotaizhang/" + GetId.ToString());
         }
 
         protected override bool preDelete()
         {
             // This removes the server copy at the same path that postInsert moved it to.
-            return NetTcpDatabaseObjectsClient.DeleteFile("/var/www/evdenex/publicdocuments/uploaded-files/desktop/file/shiwutaizhang/" + GetId.ToString());
+            return NetTcpDatabaseObjectsClient.DeleteFile("/var/www/evdenex/publicdocuments/uploaded-files/desktop/file/gongzuotaizhang/" + GetId.ToString());
         }
 
 

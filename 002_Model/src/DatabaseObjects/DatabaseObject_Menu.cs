@@ -451,4 +451,12 @@ namespace Model.DatabaseObjects
             }
         }
     }
+
+    /// <summary>
+    /// 以 list.getOneMenu() 的形式调用 DatabaseObject_Menu.getOneMenu(list)
+    /// </summary>
+    public static class DatabaseObject_MenuExtension
+    {
+        public static DatabaseObject_Menu getOneMenu(this ICollection<DatabaseObject_Menu> menus) => DatabaseObject_Menu.getOneMenu(menus);
+    }
 }

@@ -1,4 +1,3 @@
-using Cryptography;
 using Infrastructure;
 using Infrastructure.Attribute;
 using Model.Helpers;

@@ -1,5 +1,3 @@
-using Model.Dao;
-using Model.Ue;
 using System;
 using System.Collections.Generic;
 using System.Linq;

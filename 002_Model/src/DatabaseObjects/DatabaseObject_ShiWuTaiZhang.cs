@@ -1,4 +1,3 @@
-using Cryptography;
 using Infrastructure.Attribute;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System;
 using WcfClient;
 using System.Drawing;
 using System.Linq.Expressions;
-using Infrastructure.Models;
 using Infrastructure.Attribute;
 using Infrastructure;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Infrastructure;
 using Infrastructure.Attribute;
 using WcfClient;
-using Model.Objects;
 using System.IO;
 
 namespace Model.DatabaseObjects

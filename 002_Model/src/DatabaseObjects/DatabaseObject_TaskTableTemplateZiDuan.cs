@@ -1,6 +1,5 @@
 using Infrastructure;
 using Infrastructure.Attribute;
-using Infrastructure.SqliteManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;

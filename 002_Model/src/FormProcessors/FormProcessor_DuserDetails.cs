@@ -10,9 +10,7 @@ using System.Windows.Input;
 using Infrastructure;
 using System.Windows;
 using Microsoft.Practices.Prism.Events;
-using Model.EventModel;
 using WcfClient;
-using WcfClient.WcfService;
 
 namespace Model.FormProcessors
 {

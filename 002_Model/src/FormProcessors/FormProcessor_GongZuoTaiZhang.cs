@@ -215,7 +215,7 @@ namespace Model.FormProcessors {
       // The error list is reset before validating, so messages from an earlier attempt cannot
       // block this one.
       this.Errors = new ObservableCollection<string>();
-      this.ValidateAnnexFileName(this.InputFilename);
+      this.ValidateAnnexFileName(this.InputFilename, false);
       if (this.Errors.Count > 0) {
         MessageBox.Show(Errors.FirstOrDefault());
         return;

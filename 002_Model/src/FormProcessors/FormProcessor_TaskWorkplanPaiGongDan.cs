@@ -1,4 +1,3 @@
-using Helper;
 using Infrastructure;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;

@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using Infrastructure;
 using Model.DatabaseObjects;
-using Model.DatabaseObjects.Statistics;
 
 namespace Model.Helpers
 {

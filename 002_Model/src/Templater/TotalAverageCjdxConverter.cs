@@ -2,7 +2,6 @@ namespace Model.Templater {
     using Infrastructure;
     using Model;
     using Model.DatabaseObjects;
-    using Model.InitConfigurations;
     using Model.Profiles;
     using System;
     using System.Collections.Generic;

@@ -2,6 +2,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Infrastructure;
 using Microsoft.Practices.Prism.Events;
 using Model;
 using Model.DatabaseObjects;
@@ -56,6 +57,21 @@ namespace View.ActionRegion
         	// Setting the view model through MEF only sets the DataContext and keeps no reference
         	// to it.
         	set { this.DataContext = value; }
+        }
+
+        /// <summary>
+        /// 全部删除/保存/提交/取消：执行 DetailsController 把各细单命令登记进去的复合命令
+        /// </summary>
+        [Import]
+        public CommandProxy CommandProxy
+        {
+            set
+            {
+                DeleteAllButton.Command = value.DeleteAllDetailsCommand;
+                SaveAllButton.Command = value.SaveAllDetailsCommand;
+                SubmitAllButton.Command = value.SubmitAllDetailsCommand;
+                CancelAllButton.Command = value.CancelAllDetailsCommand;
+            }
         }
         
         private void AddButton_Click(object sender, RoutedEventArgs e)

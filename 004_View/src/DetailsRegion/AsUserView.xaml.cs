@@ -1,15 +1,14 @@
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using Model;
-using Model.Converter;
 using Model.DatabaseObjects;
-using Model.IntegrityRules;
-using Model.StringComparers;
+using Model.FormProcessors;
 using WcfClient;
-using WcfClient.Security;
 using ViewModel.DetailsRegion;
 using Microsoft.Practices.Prism.Events;
 
@@ -28,6 +27,31 @@ namespace View.DetailsRegion
             {
                 FocusManager.SetFocusedElement(this, this.Dusername);
             }
+        }
+
+        /// <summary>
+        /// 其他角色：用户已有的角色显示为选中
+        /// </summary>
+        private void MultiRole_Loaded(object sender, RoutedEventArgs e)
+        {
+            ListBox listBox = (ListBox)sender;
+            FormProcessor_DuserDetails fp = ((AsUserViewModel)listBox.DataContext).Fp;
+            foreach (KeyValuePair<long, string> role in fp.MultiRoleMenus.Where(w => fp.MultiRoleMenu.ContainsKey(w.Key)).ToList())
+            {
+                if (!listBox.SelectedItems.Contains(role))
+                {
+                    listBox.SelectedItems.Add(role);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 选中的角色写回 MultiRoleMenu，提交时据此增删 dusers_role
+        /// </summary>
+        private void MultiRole_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ListBox listBox = (ListBox)sender;
+            ((AsUserViewModel)listBox.DataContext).Fp.MultiRoleMenu = listBox.SelectedItems.Cast<KeyValuePair<long, string>>().ToDictionary(k => k.Key, v => v.Value);
         }
     }
 }

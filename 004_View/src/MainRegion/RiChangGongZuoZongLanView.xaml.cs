@@ -34,6 +34,8 @@ namespace View.MainRegion
             // Shows the double-clicked row's id in the header TextBlock; a later double-click
             // overwrites it.
             setId.Text = data.GetId.ToString();
+            // 绑定为 Explicit：同一 id 再次双击也写回 Task_id，重新打开
+            this.setId.GetBindingExpression(TextBlock.TextProperty).UpdateSource();
         }
 
         /// <summary>

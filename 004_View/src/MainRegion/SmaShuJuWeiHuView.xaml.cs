@@ -43,6 +43,8 @@ namespace View.MainRegion
             // Shows the identifier of the double-clicked record; the text box keeps its previous
             // value when the row is skipped.
             this.setId.Text = data.GetId.ToString();
+            // 绑定为 Explicit：同一 id 再次双击也写回 Task_id，重新打开
+            this.setId.GetBindingExpression(TextBlock.TextProperty).UpdateSource();
         }
     }
 }

@@ -35,6 +35,8 @@ namespace View.MainRegion
                 return;
             }
             setId.Text = obj.GetId.ToString();
+            // 绑定为 Explicit：同一 id 再次双击也写回 Task_id，重新打开
+            this.setId.GetBindingExpression(TextBlock.TextProperty).UpdateSource();
         }
     }
 }

@@ -26,6 +26,19 @@ namespace View.MainRegion
         {
             set { this.DataContext = value;  }
         }
+
+        /// <summary>
+        /// 修改用户：EditCommand 要的参数是 [id, MainView, DetailViewName, DetailViewModelName]
+        /// </summary>
+        private void EditButton_Click(object sender, RoutedEventArgs e)
+        {
+            WeiHuYongHuViewModel vm = this.DataContext as WeiHuYongHuViewModel;
+            if (vm == null || vm.SelectedDuser == null)
+            {
+                return;
+            }
+            vm.EditCommand.Execute(new System.Collections.Generic.List<string>() { vm.SelectedDuser.GetId.ToString(), vm.MainView, vm.DetailViewName, vm.DetailViewModelName });
+        }
     }
 
 

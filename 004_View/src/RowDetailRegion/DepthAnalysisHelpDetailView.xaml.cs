@@ -37,7 +37,7 @@ namespace View.RowDetailRegion
 
         }
         [Import]
-        ViewModel.RowDetailRegion.HelpDetailViewModel ViewModel
+        ViewModel.RowDetailRegion.DepthAnalysisHelpDetailViewModel ViewModel
         {
             set { this.DataContext = value; }
         }

@@ -70,6 +70,14 @@ namespace View.RowDetailRegion
 
         }
 
+        /// <summary>
+        /// 取消：不接受声明而关闭弹窗，Closed 处理随之关闭主窗口
+        /// </summary>
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            parentWindow.Close();
+        }
+
         #endregion 事件处理
     }
 }

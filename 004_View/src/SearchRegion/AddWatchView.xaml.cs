@@ -45,6 +45,8 @@ namespace View.SearchRegion
                 _section.Text = sections[0];
             }
             _keyword.Text = args.Keyword;
+            // 回车才把关键字交给视图模型的 KeyWord（它一经设置就搜索）
+            m_txtTest.GetBindingExpression(TextBox.TextProperty).UpdateSource();
         }
 
         /// <summary>

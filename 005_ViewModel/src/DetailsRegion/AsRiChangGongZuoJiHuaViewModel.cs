@@ -92,7 +92,7 @@ namespace ViewModel.DetailsRegion
             ResetCommand = new DelegateCommand<object>(Reset);
 
             //打印页
-            this.DocumentPageInfo = new DocumentPageInfo(t => t);
+            this.DocumentPageInfo = new DocumentPageInfo(ZoomPercent);
 
         }
 

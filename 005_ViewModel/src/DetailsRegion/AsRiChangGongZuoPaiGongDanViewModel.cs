@@ -67,7 +67,7 @@ namespace ViewModel.DetailsRegion
 
             ResetCommand = new DelegateCommand<object>(Reset);
 
-            DocumentPageInfo = new DocumentPageInfo(BellAppManager.MainPath);
+            DocumentPageInfo = new DocumentPageInfo(ZoomPercent);
         }
 
         public DelegateCommand<object> PlusCommand { get; private set; }
@@ -285,7 +285,7 @@ namespace ViewModel.DetailsRegion
         public void Cancel(object parameter)
         {
             var finishView = _eventAggregator.GetEvent<MainViewEvent>();
-            finishView.Publish("SheBeiJianXiuZongLanView");
+            finishView.Publish("RiChangGongZuoZongLanView");
             this.CloseViewRequested(this, EventArgs.Empty);
 
             var detailView = true;

@@ -70,7 +70,7 @@ namespace ViewModel.DetailsRegion
 
             // Fp stays null until TransactionInfo is assigned, so commands that read Fp must not
             // run before then.
-            this.DocumentPageInfo = new DocumentPageInfo(this.t);
+            this.DocumentPageInfo = new DocumentPageInfo(this.ZoomPercent);
         }
         #endregion
 

@@ -47,7 +47,7 @@ namespace ViewModel.DetailsRegion
             this.PrintCommand = new DelegateCommand<object>(this.Cancel);
             this.PlusCommand = new DelegateCommand<object>(this.Plus);
             this.ReduceCommand = new DelegateCommand<object>(this.Reduce);
-            this.DocumentPageInfo = new DocumentPageInfo(this.t);
+            this.DocumentPageInfo = new DocumentPageInfo(this.ZoomPercent);
         }
         #endregion
 

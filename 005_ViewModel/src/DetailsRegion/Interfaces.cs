@@ -62,6 +62,13 @@ namespace ViewModel.DetailsRegion
     {
         string MainView { get; set; }
     }
+
+    /// <summary>
+    /// 细单内容视图，按视图名导出和查找
+    /// </summary>
+    public interface IDetailContentsView
+    {
+    }
     #endregion
 
     /// <summary>

@@ -13,7 +13,6 @@ using Model.Helpers;
 using WcfClient;
 using Infrastructure.Interfaces;
 using Infrastructure;
-using Infrastructure.Entities;
 using ViewModel.Handlers;
 using System.Windows.Media;
 using ViewModel._Controllers;
@@ -679,7 +678,7 @@ namespace ViewModel.MainRegion
                 // "<" then takes breakout days before that date, so the chosen day itself is left
                 // out.
                 DateTime lastDateTime = DateTime.Parse(data.LastOrDefault()["riqi"]).Date;
-                var posts = DatabaseObject_StockCjdxDay.GetPostForSql(options: new List<string>() { "stock_cjdx_day.cyq > 0", "stock_cjdx_day.riqi < '" + lastDateTime.ToString("yyyy-MM-dd") + "'::date" }, DayInterval: 1);
+                var posts = DatabaseObject_StockCjdxDay.GetPostForSql(options_w: new List<string>() { "stock_cjdx_day.cyq > 0", "stock_cjdx_day.riqi < '" + lastDateTime.ToString("yyyy-MM-dd") + "'::date" }, dayInterval: 1);
                 var postsData = new Dictionary<ShortType, List<DatabaseObject_StockCjdxDay>>() { { ShortType.L, new List<DatabaseObject_StockCjdxDay>() }, { ShortType.M, new List<DatabaseObject_StockCjdxDay>() }, { ShortType.H, new List<DatabaseObject_StockCjdxDay>() } };
                 postsData = ChartDatas.GetCjdxAnalyzeData(posts, postsData);
                 dataAnalyzeDetailViewModel.DataAnalyze(_regionManager, _eventAggregator, postsData, AnalysisDayNumber, cyq);
@@ -823,7 +822,7 @@ namespace ViewModel.MainRegion
         public ICollection<DatabaseObject_StockCjdx> GetListStu(long startNum, long count)
         {
             List<string> options2 = new List<string>() { startNum.ToString(), count.ToString() };
-            var posts = DatabaseObject_StockCjdx.GetPostForSql(options: options, options2, DayInterval).Values.ToList();
+            var posts = DatabaseObject_StockCjdx.GetPostForSql(options_where: options, options2, DayInterval).Values.ToList();
 
             // IsIndex is the 1-based row number across all pages: offset 200 numbers the first row
             // 201.

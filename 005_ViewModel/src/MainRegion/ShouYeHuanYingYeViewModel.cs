@@ -3,7 +3,7 @@ using Infrastructure.Interfaces;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Model;
 using Model.DatabaseObjects;
 using System;
@@ -13,9 +13,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using ViewModel.DataValidates;
 using ViewModel.Handlers;
-using ViewModel.InputLineControls;
 using ViewModel.RowDetailRegion;
 using WcfClient;
 

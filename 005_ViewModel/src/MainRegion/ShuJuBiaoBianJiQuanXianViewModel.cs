@@ -15,9 +15,7 @@ using Model.DatabaseObjects;
 
 using Infrastructure;
 using Infrastructure.Interfaces;
-using Infrastructure.Constants;
 using ViewModel._Controllers;
-using ViewModel.Report;
 using ChartControls;
 using Model;
 

@@ -444,7 +444,7 @@ namespace ViewModel.MainRegion
                 {
                     // The index table is refreshed from the spreadsheet before its row for the
                     // import date is looked up.
-                    Dictionary<string, DatabaseObject_ShAindex> indexes = DatabaseObject_ShAindex.GetPostForSql(new List<string>(), new List<string>());
+                    Dictionary<long, DatabaseObject_ShAindex> indexes = DatabaseObject_ShAindex.GetPostForSql(new List<string>(), new List<string>());
                     EPPlusFormExcel.UpdateShIndexFormExcel(indexes.Values.ToList(), "D:\\var\\www\\www.datahost.example\\资料\\stockdata\\", ImportDate.Value);
                     #region
                     DatabaseObject_ShAindex shAindex = new DatabaseObject_ShAindex();

@@ -131,7 +131,7 @@ namespace ViewModel.ReportRegion
                 {
                     // BeginInit and EndInit bracket the changes so the binding source applies them
                     // together at EndInit.
-                    employeeBindingSource.BeginInit();
+                    ((System.ComponentModel.ISupportInitialize)employeeBindingSource).BeginInit();
                     control.SuspendLayout();
                     this.employeeBindingSource.AllowNew = true;
                     this.employeeBindingSource.DataSource = SetDataSource();
@@ -139,7 +139,7 @@ namespace ViewModel.ReportRegion
                     reportDataSource.Name = "DataSet_Word";
                     reportDataSource.Value = employeeBindingSource;
 
-                    employeeBindingSource.EndInit();
+                    ((System.ComponentModel.ISupportInitialize)employeeBindingSource).EndInit();
                     control.ResumeLayout(false);
                 }
             }

@@ -1,5 +1,4 @@
 using Infrastructure;
-using Infrastructure.Converters;
 using Model.DataSource;
 using System.Collections.Generic;
 using System.Text;

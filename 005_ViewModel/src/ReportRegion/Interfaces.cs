@@ -27,6 +27,20 @@ namespace ViewModel.ReportRegion
         DelegateCommand<object> PrintCommand { get; }
 
     }
+
+    /// <summary>
+    /// 打印视图
+    /// </summary>
+    public interface IReportsView
+    {
+    }
+
+    /// <summary>
+    /// 报表内容视图，按视图名导出和查找
+    /// </summary>
+    public interface IReportContentsView
+    {
+    }
     #endregion
 
     /// <summary>

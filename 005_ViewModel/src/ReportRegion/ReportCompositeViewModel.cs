@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Infrastructure;
 
 namespace ViewModel.ReportRegion

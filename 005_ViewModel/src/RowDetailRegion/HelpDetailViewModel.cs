@@ -6,7 +6,6 @@ namespace ViewModel.RowDetailRegion
     using Model;
     using Model.DatabaseObjects;
     using Model.Helpers;
-    using Model.SystemPartialTableUse;
     using System;
     using System.ComponentModel.Composition;
     using ViewModel;

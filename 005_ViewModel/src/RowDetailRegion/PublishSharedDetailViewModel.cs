@@ -7,12 +7,8 @@ namespace ViewModel.RowDetailRegion
     using Microsoft.Practices.Prism.Regions;
     using Model;
     using Model.DatabaseObjects;
-    using Model.Dynamic;
     using Model.FormProcessors;
-    using Model.Functions;
     using Model.Helpers;
-    using Model.SystemPartialTableUse;
-    using Model.SystemTableConfigUse.Localize;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel.Composition;

@@ -6,10 +6,6 @@ namespace ViewModel.RowDetailRegion
     using Microsoft.Practices.Prism.Events;
     using Model;
     using Model.DatabaseObjects;
-    using Model.Dynamic;
-    using Model.Functions;
-    using Model.SystemPartialTableUse;
-    using Model.SystemTableConfigUse.Localize;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -1,0 +1,9 @@
+namespace Infrastructure.Interfaces
+{
+    /// <summary>
+    /// 主区域视图模型
+    /// </summary>
+    public interface IMainsViewModel
+    {
+    }
+}
