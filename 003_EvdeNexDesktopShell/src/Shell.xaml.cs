@@ -64,6 +64,17 @@ namespace EvdeNex_Desktop.Shell
             Template = Resources["windowControlTemplate"] as ControlTemplate;
         }
 
+        /// <summary>
+        /// 切换选项卡时按当前视图填充 sidebar
+        /// </summary>
+        private void MainSellTab_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (e.OriginalSource == MainSellTab)
+            {
+                ((ShellViewModel)DataContext).ContentSelectCommand.Execute(MainSellTab.SelectedItem);
+            }
+        }
+
         private void PART_MinimizeButton_Click(object sender, RoutedEventArgs e)
         {
             ChangeWindowState(WindowState.Minimized);

@@ -40,7 +40,10 @@ namespace WcfClient
             if (this.Dispatcher.Invoke((Func<Boolean>)BackgroundServer.GetIsBackgroundInit))
                 this.results.Text = this.Dispatcher.Invoke((Func<string>)BackgroundServer.StatusMess);
             else
+            {
+                mTimer.Stop();
                 this.Close();
+            }
         }
 
         private void cmdCancel_Click(object sender, RoutedEventArgs e)

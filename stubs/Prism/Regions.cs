@@ -16,7 +16,10 @@ namespace Microsoft.Practices.Prism.Regions
         IRegionCollection Regions { get; }
     }
 
-    public interface IRegionCollection
+    /// <summary>
+    /// 区域集合：加入、移除区域时发出集合变化通知
+    /// </summary>
+    public interface IRegionCollection : INotifyCollectionChanged
     {
         /// <summary>
         /// 按名称取区域；没有这个名称的区域时抛出 KeyNotFoundException
@@ -24,6 +27,8 @@ namespace Microsoft.Practices.Prism.Regions
         IRegion this[string regionName] { get; }
 
         void Add(IRegion region);
+
+        bool Remove(string regionName);
 
         bool ContainsRegionWithName(string regionName);
     }
@@ -207,7 +212,25 @@ namespace Microsoft.Practices.Prism.Regions
             {
                 owned.RegionManager = regionManager;
             }
+            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, region));
         }
+
+        /// <summary>
+        /// 按名称移除区域；没有这个名称的区域时返回 false
+        /// </summary>
+        public bool Remove(string regionName)
+        {
+            IRegion region;
+            if (!regions.TryGetValue(regionName, out region))
+            {
+                return false;
+            }
+            regions.Remove(regionName);
+            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, region));
+            return true;
+        }
+
+        public event NotifyCollectionChangedEventHandler CollectionChanged;
 
         public bool ContainsRegionWithName(string regionName)
         {
@@ -251,7 +274,10 @@ namespace Microsoft.Practices.Prism.Regions
             }
             var region = new Region(regionName);
             Attach(region, target);
-            ServiceLocator.Current.GetInstance<IRegionManager>().Regions.Add(region);
+            var regions = ServiceLocator.Current.GetInstance<IRegionManager>().Regions;
+            // 宿主重新创建时（如每次新建的 DetailsView），新宿主的区域取代旧宿主的同名区域
+            regions.Remove(regionName);
+            regions.Add(region);
         }
 
         /// <summary>

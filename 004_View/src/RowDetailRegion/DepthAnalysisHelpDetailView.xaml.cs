@@ -92,8 +92,7 @@ namespace View.RowDetailRegion
 
                     string xpsFile = Directory.GetCurrentDirectory() + "/Startup/Xps/UserManual.xps";
 
-                    // The XPS is produced from the template path, not from UserManual.rtf.
-                    ConvertWordDocToXPSDoc(tempfi.FullName, xpsFile);
+                    ConvertWordDocToXPSDoc(fi.FullName, xpsFile);
                 }
                 else
                 {
