@@ -1,6 +1,7 @@
 -- evdenexweb 的初始数据（在 evdenexweb.sql 之后载入）：启动时加载的行、代码按名称查找的菜单、一个管理员。
 -- 菜单 note='L' 才被加载；sort_type 'sort' 为分类/菜单组，'table' 为打开页面的菜单，mainview 为视图的导出名；
 -- 同名或同 mainview 的菜单只能有一个（DatabaseObject_Menu.getOneMenu）；同级菜单按 ranking 排序。
+-- 环节菜单（发起人 等）是页面菜单的子菜单，只在各自页面菜单下按名称查找，故可同名。
 -- 菜单 id 固定，evdenexdesktop 的 dusers / dusers_auth 引用它们（见 seed-evdenexdesktop.sql）。
 
 -- 本程序代号（_InitLoginDatabaseObjects.InitLoginWebDatabaseObjects）
@@ -69,7 +70,38 @@ INSERT INTO menus (id, parent_id, name, note, sort_type, mainview, table_comment
 (40, 22, '系统管理', 'L', 'sort', NULL, NULL, NULL, 2),
 (41, 40, '维护用户', 'L', 'table', 'WeiHuYongHuView', NULL, NULL, 1),
 (42, 40, '数据表编辑权限', 'L', 'table', 'ShuJuBiaoBianJiQuanXianView', NULL, NULL, 2),
-(43, 40, '修改口令', 'L', 'table', 'XiuGaiKouLingView', NULL, NULL, 3);
+(43, 40, '修改口令', 'L', 'table', 'XiuGaiKouLingView', NULL, NULL, 3),
+-- 环节菜单：表单页面菜单的子菜单（无 sort_type、mainview），FormProcessor_Task* 的 setValidate 按名称逐个判断，
+-- 没有它们表单只读（角色校验未通过）；不认识的名称会隐藏全部按钮。不挂 menus_role 即对所有用户开放
+-- （FormProcessor.ValidateDuserRoleForItem），也不需授予：表单从菜单缓存取它们，不查 dusers_auth。
+-- 通知（FormProcessor_TaskTongZhi）、工作计划（FormProcessor_TaskWorkplan）：草稿（S）时创建人可编辑
+(44, 26, '发起人', 'L', NULL, NULL, NULL, NULL, 1),
+(45, 29, '发起人', 'L', NULL, NULL, NULL, NULL, 1),
+-- 日常工作派工单（FormProcessor_TaskWorkplanPaiGongDan）：S 发起人、L 完成负责人（办事人）、D 考评人
+(46, 30, '发起人', 'L', NULL, NULL, NULL, NULL, 1),
+(47, 30, '完成负责人', 'L', NULL, NULL, NULL, NULL, 2),
+(48, 30, '考评人', 'L', NULL, NULL, NULL, NULL, 3),
+-- 任务计划台帐（FormProcessor_TaskTableTemplate）：没有它填制部门、字段两个表格也不可用
+(49, 31, '发起人', 'L', NULL, NULL, NULL, NULL, 1);
+
+-- 使用说明（HelpDetailView）：按菜单树顺序列出系统菜单下的页面菜单（sort_type 'table'），只写有 menus_helps 行的，
+-- 每个菜单取第一行；功能、操作方法、注意事项为空则不写该段。图片（menus_images）此处不提供。
+INSERT INTO menus_helps (menu_id, gongneng, caozuofangfa, zhuyishixiang) VALUES
+(26, '发布通知，提交后列在首页欢迎页的“通知”栏中。',
+ '点“新增通知”，填写标题和内容后“保存”为草稿；草稿可继续修改或删除，确认无误后点“提交”。在列表中双击一条通知可打开查看。',
+ '提交时自动编号（年份×1000 起），提交后不能再修改。标题、内容不能为空，否则不能提交。'),
+(28, '列出本部门的日常工作计划和本人担任办事人的计划，可按全部、未完成、已完成筛选。',
+ '点“新增计划”新建工作计划；双击一条计划打开它，再从侧边栏转到该计划的日常工作派工单。',
+ '计划的全部派工单考评完成后，计划自动变为已完成。'),
+(29, '编写日常工作计划：计划名称、计划目标、工作内容、重要级别、紧急级别、起止时间和办事人。',
+ '填写后先“保存”，再点“办事人”添加承办人员，最后“提交”。',
+ '计划创建人不能选为自己计划的办事人。提交后按每位办事人自动生成一张日常工作派工单，计划不能再修改。'),
+(30, '按工作计划派给办事人的工作单，依次经过发起人、完成负责人、考评人三个环节。',
+ '发起人填写计划目标、工作内容、考核标准后提交；完成负责人（办事人）填写办理进度汇报后提交；考评人填写考评意见、选择是否整改后提交。',
+ '发起人、考评人须与计划同一部门且与计划创建人角色相同，完成负责人只能是本单的办事人。每个环节提交后，本环节栏目不能再修改。选择整改时自动生成一张“(整改)”派工单。'),
+(31, '制定实物台账、工作台账的台账模板：表格名称、台账类型、填制部门和填制字段。',
+ '点“新增台账模板”，填写表格名称，用“新增填制部门”“新增字段”添加表格行，“保存”后“提交”。',
+ '提交后模板不能再修改。同一一级部门内已提交的表格名称不能重复，同一模板的字段名称、填制部门也不能重复。');
 
 -- 固定 id 之后的自增值
 DO $$

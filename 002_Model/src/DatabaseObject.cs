@@ -579,6 +579,7 @@ namespace Model
             {
                 options.Add("order", new List<string>());
             }
+            options["limit"] = new List<string>();
 
             var query = _GetBaseQueryString(options, table, idField);
             try

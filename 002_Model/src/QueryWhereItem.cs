@@ -140,7 +140,7 @@ namespace Model
                         case "LIKE":
                             if (validItems.Count == 1)
                             {
-                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + " LIKE '" + this.Value + "'";
+                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + "::text LIKE '" + this.Value + "'";
                             }
                             else
                             {
@@ -151,7 +151,7 @@ namespace Model
                         case "NOT LIKE":
                             if (validItems.Count == 1)
                             {
-                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + " NOT LIKE '" + this.Value + "'";
+                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + "::text NOT LIKE '" + this.Value + "'";
                             }
                             else
                             {
@@ -162,7 +162,7 @@ namespace Model
                         case "LIKE %...%":
                             if (validItems.Count == 1)
                             {
-                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + " LIKE '%" + this.Value + "%'";
+                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + "::text LIKE '%" + this.Value + "%'";
                             }
                             else
                             {
@@ -244,7 +244,7 @@ namespace Model
                         case "LIKE":
                             if (validItems.Count == 1)
                             {
-                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + " LIKE '" + this.Value + "'";
+                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + "::text LIKE '" + this.Value + "'";
                             }
                             else
                             {
@@ -255,7 +255,7 @@ namespace Model
                         case "NOT LIKE":
                             if (validItems.Count == 1)
                             {
-                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + " NOT LIKE '" + this.Value + "'";
+                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + "::text NOT LIKE '" + this.Value + "'";
                             }
                             else
                             {
@@ -266,7 +266,7 @@ namespace Model
                         case "LIKE %...%":
                             if (validItems.Count == 1)
                             {
-                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + " LIKE '%" + this.Value + "%'";
+                                query = this.tableColumnInfo.TableName + "." + this.tableColumnInfo.ColumnName + "::text LIKE '%" + this.Value + "%'";
                             }
                             else
                             {

@@ -82,8 +82,6 @@ namespace EvdeNex_Desktop.Shell
 
         private void ChangeWindowState(WindowState state)
         {
-            if (state == WindowState.Minimized)
-                Hide();
             WindowState = state;
         }
 

@@ -73,7 +73,9 @@ namespace Microsoft.Practices.Prism.Events
             foreach (var subscription in current)
             {
                 Dispatcher dispatcher = subscription.Value == ThreadOption.UIThread ? UIDispatcher() : null;
-                if (dispatcher != null && !dispatcher.CheckAccess())
+                // Prism 4 queues a UIThread subscriber on the UI dispatcher even when the publisher is
+                // already on that thread; without a WPF application it runs at once.
+                if (dispatcher != null)
                 {
                     dispatcher.BeginInvoke(subscription.Key, payload);
                 }

@@ -1,4 +1,5 @@
-// Stand-in for Microsoft.Reporting.WinForms (ReportViewer for WinForms): a plain control that keeps the report definition, data sources and display settings it is given; it renders nothing.
+// Stand-in for Microsoft.Reporting.WinForms (ReportViewer for WinForms): a plain control that keeps the report definition, data sources, parameters and display settings it is given; it renders and prints nothing.
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.IO;
@@ -55,6 +56,14 @@ namespace Microsoft.Reporting.WinForms
         {
             Invalidate();
         }
+
+        /// <summary>
+        /// 打印：这里没有打印机，替身不打印，按取消返回
+        /// </summary>
+        public DialogResult PrintDialog()
+        {
+            return DialogResult.Cancel;
+        }
     }
 
     public class LocalReport
@@ -80,6 +89,16 @@ namespace Microsoft.Reporting.WinForms
             {
                 ReportDefinition = reader.ReadToEnd();
             }
+        }
+
+        /// <summary>
+        /// 报表参数：保存给它的参数
+        /// </summary>
+        public IList<ReportParameter> Parameters { get; private set; } = new List<ReportParameter>();
+
+        public void SetParameters(IEnumerable<ReportParameter> parameters)
+        {
+            Parameters = new List<ReportParameter>(parameters);
         }
     }
 

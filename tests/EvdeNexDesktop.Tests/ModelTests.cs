@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Infrastructure;
 using Model;
+using Model.DatabaseObjects;
 using Model.Helpers;
 using Model.Profiles;
 using WcfClient;
@@ -103,6 +104,80 @@ namespace EvdeNexDesktop.Tests
             Assert.Equal("varchar", types["close_price_range"]);
             Assert.Equal("成交量", columns.Single(c => c.ColumnName == "stock_volume").ColumnComment);
             Assert.All(columns, c => Assert.Equal(Settings.DesktopDbName, c.TableSchema));
+        }
+    }
+
+    /// <summary>
+    /// 股票日数据（stock_cjdx_day）的统计与计数，经 DatabaseObject 的查询到服务器与 PostgreSQL
+    /// </summary>
+    [Collection("Server")]
+    public class StockCjdxDayQueryTests : IDisposable
+    {
+        private readonly DateTime riqi = new DateTime(2190, 1, 1).AddDays(DateTime.Now.Ticks % 10000);
+        private readonly List<long> ids = new List<long>();
+
+        public StockCjdxDayQueryTests()
+        {
+            // 同一天三条：低位、无标记、中位
+            foreach (string[] flags in new[] { new[] { "1", "0", "0" }, new[] { "0", "0", "0" }, new[] { "0", "0", "1" } })
+            {
+                var properties = new Dictionary<string, Dictionary<string, string>>
+                {
+                    { "stock_id", new Dictionary<string, string> { { "value", "9" }, { "type", "long" } } },
+                    { "riqi", new Dictionary<string, string> { { "value", riqi.ToString("yyyy-MM-dd HH:mm:ss") }, { "type", "datetime" } } },
+                    { "cjdx_low", new Dictionary<string, string> { { "value", flags[0] }, { "type", "int" } } },
+                    { "cjdx_high", new Dictionary<string, string> { { "value", flags[1] }, { "type", "int" } } },
+                    { "cjdx_mid", new Dictionary<string, string> { { "value", flags[2] }, { "type", "int" } } },
+                };
+                ids.Add(NetTcpDatabaseObjectsClient.Save(Settings.DesktopDbName, "stock_cjdx_day", "id", properties));
+            }
+        }
+
+        public void Dispose()
+        {
+            ids.ForEach(id => NetTcpDatabaseObjectsClient.Delete(Settings.DesktopDbName, "stock_cjdx_day", "id", id));
+        }
+
+        [Fact]
+        public void GetStatisticsFractionNumData_CountsAsNullOnlyTheRowsWithNoFlag()
+        {
+            Dictionary<string, int> day = DatabaseObject_StockCjdxDay.GetStatisticsFractionNumData()[riqi];
+
+            Assert.Equal(1, day["cjdx_null"]);
+            Assert.Equal(1, day["cjdx_low"]);
+            Assert.Equal(1, day["cjdx_mid"]);
+            Assert.Equal(0, day["cjdx_high"]);
+        }
+
+        [Fact]
+        public void GetCount_AfterAPagedQueryCountsEveryRowNotThePage()
+        {
+            // 搜索页翻到第 2 页后的条件：GetListStu 留下的 limit 与 order
+            var options = new Dictionary<string, List<string>>
+            {
+                { "where", new List<string> { $"stock_cjdx_day.riqi = '{riqi:yyyy-MM-dd}'" } },
+                { "limit", new List<string> { "25", "25" } },
+                { "order", new List<string> { "id ASC" } },
+            };
+
+            Assert.Equal(3, DatabaseObject._GetCount(Settings.DesktopDbName, options, "stock_cjdx_day", "id"));
+        }
+    }
+
+    /// <summary>
+    /// 台账导出 Excel 的列：模型中可写的数字、文本与日期属性，编号（long）也在其中
+    /// </summary>
+    public class EPPlusToExcelTests
+    {
+        [Fact]
+        public void CreateHeader_ListsTheLongIdColumnsThatTheLedgerExportLooksUp()
+        {
+            List<string> header = EPPlusToExcel.CreateHeader(typeof(DatabaseObject_ShiWuTaiZhang));
+
+            // 一级部门、用户
+            Assert.Contains("Division_id", header);
+            Assert.Contains("Duser_id", header);
+            Assert.Contains("Ts_update", header);
         }
     }
 

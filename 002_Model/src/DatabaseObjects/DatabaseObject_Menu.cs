@@ -54,6 +54,17 @@ namespace Model.DatabaseObjects
             add("directions", "chr");
             add("ranking", "int");
         }
+
+        /// <summary>
+        /// 从 menus.dat 读回的菜单没有画刷（不序列化），给它们与新建菜单相同的默认画刷
+        /// </summary>
+        [System.Runtime.Serialization.OnDeserialized]
+        private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+        {
+            borderBrush = Brushes.White;
+            background = Brushes.Transparent;
+            styleColor = Brushes.Black;
+        }
         #region properties
         public long Parent_id
         {

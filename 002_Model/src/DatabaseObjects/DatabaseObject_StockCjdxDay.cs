@@ -634,14 +634,13 @@ namespace Model.DatabaseObjects
         public static Dictionary<DateTime, Dictionary<string, int>> GetStatisticsFractionNumData()
         {
             Dictionary<DateTime, Dictionary<string, int>> dicStatisticsFraction = new Dictionary<DateTime, Dictionary<string, int>>();
-            // One row per trading day, ordered by date. A record counts as cjdx_null when any of
-            // its three flags is 0, so it can also count toward low, high or mid when another flag
-            // is 1.
+            // One row per trading day, ordered by date. A record counts as cjdx_null when none of
+            // its three flags is set.
             string sql = _GetBaseQueryString(new Dictionary<string, List<string>>()
             {
                     ["select"] = new List<string>() { 
                         "riqi",
-                        "COUNT(*) filter (where cjdx_low = 0 or cjdx_mid = 0 or cjdx_high = 0) as cjdx_null",
+                        "COUNT(*) filter (where cjdx_low = 0 and cjdx_mid = 0 and cjdx_high = 0) as cjdx_null",
                         "COUNT(*) filter (where cjdx_low = 1) as cjdx_low",
                         "COUNT(*) filter (where cjdx_high = 1) as cjdx_high", 
                         "COUNT(*) filter (where cjdx_mid = 1) as cjdx_mid" 

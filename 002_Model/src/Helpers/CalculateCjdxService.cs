@@ -80,13 +80,13 @@ namespace Model.Helpers
                             readStock.RiskWarning = "涨幅过大";
                         }
                     }
-                    // Three or more moves beyond ±0.95% within the last 50 days empty days_100,
+                    // Three or more moves beyond ±9.5% within the last 50 days empty days_100,
                     // which turns off every 100-day signal. Each direction is checked on its own.
-                    if (days_100.Skip(Math.Max(0, days_100.Count() - 50)).ToList().Where(w => w["QuotesChange"] < -0.95M).ToList().Count >= 3)
+                    if (days_100.Skip(Math.Max(0, days_100.Count() - 50)).ToList().Where(w => w["QuotesChange"] < -9.5M).ToList().Count >= 3)
                     {
                         days_100 = new List<Dictionary<string, decimal>>();
                     }
-                    if (days_100.Skip(Math.Max(0, days_100.Count() - 50)).ToList().Where(w => w["QuotesChange"] > 0.95M).ToList().Count >= 3)
+                    if (days_100.Skip(Math.Max(0, days_100.Count() - 50)).ToList().Where(w => w["QuotesChange"] > 9.5M).ToList().Count >= 3)
                     {
                         days_100 = new List<Dictionary<string, decimal>>();
                     }

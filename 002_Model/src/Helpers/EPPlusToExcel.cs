@@ -86,14 +86,14 @@ namespace Model.Helpers
                     continue;
                 }
                 // Matches the exact property type, so nullable forms must be listed separately,
-                // and types such as bool, long or enums are left out.
+                // and types such as bool or enums are left out.
                 if (Array.IndexOf(new Type[]
                     {
                         typeof(int),typeof(int?),
                         typeof(float),typeof(float?),
                         typeof(double),typeof(double?),
                         typeof(decimal), typeof(decimal?),
-                        typeof(decimal?),
+                        typeof(long), typeof(long?),
                         typeof(string),
                         typeof(DateTime),typeof(DateTime?)
                     }, props[i].PropertyType) >= 0)

@@ -9,7 +9,7 @@ namespace EvdeNex_Desktop.Controls
     {
         public AnimatedTabControl()
         {
-            ItemContainerStyle = HeaderInfoTabItemStyle.Create();
+            ItemContainerStyle = HeaderInfoTabItemStyle.Create(true);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace EvdeNex_Desktop.Controls
     {
         public MenuTabControl()
         {
-            ItemContainerStyle = HeaderInfoTabItemStyle.Create();
+            ItemContainerStyle = HeaderInfoTabItemStyle.Create(false);
         }
     }
 }

@@ -106,8 +106,7 @@ namespace ViewModel.DetailsRegion
             if (dbo.load(long.Parse(id.ToString())))
             {
                 transactorWorkplanDetailViewModel.Task = dbo;
-                // A new handler is attached on every execution and never removed, so repeated
-                // opens make UpdateTransactor run several times per update.
+                // Setting Task drops the handlers of earlier openings, so only this plan is updated.
                 transactorWorkplanDetailViewModel.UpdateViewRequested += new EventHandler(delegate(object s, EventArgs e)
                 {
                     this.UpdateTransactor();
@@ -410,7 +409,7 @@ namespace ViewModel.DetailsRegion
                 taskAnnexDetailViewModel.SetFpInfo(
                     _regionManager, _eventAggregator, Fp.Task.GetId, Fp.SelfMenu.GetId,
                     !Fp.Errors.Contains("已完成") && !Fp.Errors.Contains("角色校验未通过"));
-                // A new handler is attached on every opening and is never detached.
+                // SetFpInfo drops the handlers of earlier openings, so only this plan is updated.
                 taskAnnexDetailViewModel.UpdateViewRequested += new EventHandler<AnnexEventArgs>(delegate(object s, AnnexEventArgs e)
                 {
                     Fp.Task.Annexs = new ObservableCollection<DatabaseObject_TaskAnnex>(e.Annexs);

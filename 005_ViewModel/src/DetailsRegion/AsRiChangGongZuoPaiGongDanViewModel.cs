@@ -170,10 +170,10 @@ namespace ViewModel.DetailsRegion
 
                 if (Fp.Task.Status == Workflow.F)
                 {
-                    // A finished order whose ZhengGai is 否 spawns a rework order under the same
+                    // A finished order whose ZhengGai is 是 spawns a rework order under the same
                     // plan. It keeps the handler and title suffix, and the same handler becomes
                     // its completion owner.
-                    if (Fp.Task.ZhengGai == BoolType.否.ToString())
+                    if (Fp.Task.ZhengGai == BoolType.是.ToString())
                     {
                         var newPaiGongDan = new DatabaseObject_TaskWorkplanPaiGongDan()
                         {
@@ -200,9 +200,9 @@ namespace ViewModel.DetailsRegion
                     }
                 }
 
-                // Checks ZhengGai again regardless of status. It publishes this view's main view
+                // Only when a rework order was generated above. It publishes this view's main view
                 // so the list refreshes and shows the generated rework order.
-                if (Fp.Task.ZhengGai == BoolType.否.ToString())
+                if (Fp.Task.Status == Workflow.F && Fp.Task.ZhengGai == BoolType.是.ToString())
                 {
                     MessageBox.Show("已按当前办事人自动生成‘日常工作派工单’- 整改");
                     var finishView = _eventAggregator.GetEvent<MainViewEvent>();

@@ -22,9 +22,8 @@ namespace ViewModel.DetailsRegion
     /// ledgers still use the template.
     /// </summary>
     [Export("AsTableTemplateViewModel", typeof(IDetailContentsViewModel))]
-    [Export("AsTableTemplateViewModel", typeof(ReportRegion.IReportContentsViewModel))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    public class AsTableTemplateViewModel : CustomViewModelAction, IDetailContentsViewModel, ReportRegion.IReportContentsViewModel
+    public class AsTableTemplateViewModel : CustomViewModelAction, IDetailContentsViewModel
     {
         private TransactionInfo transactionInfo;
         private FormProcessor_TaskTableTemplate fp;
@@ -256,15 +255,6 @@ namespace ViewModel.DetailsRegion
         public string ReportViewName { get { return "AsReportView"; } }
         public string ReportViewModelName { get { return "AsTableTemplateViewModel"; } }
         public string RdlcName { get { return "Report.TableTemplate.rdlc"; } }
-        /// <summary>
-        /// 打印时按报表事务信息的ID载入台账模板（台账模板列表视图 TableTemplateView 的权限）
-        /// </summary>
-        ReportRegion.TransactionInfo ReportRegion.IReportContentsViewModel.TransactionInfo
-        {
-            get { return new ReportRegion.TransactionInfo((int)transactionInfo.Id, ReportRegion.TransactionType.打印, RdlcName); }
-            set { TransactionInfo = new TransactionInfo(value.Id, TransactionType.正在修改, "TableTemplateView"); }
-        }
-        ReportRegion.TransactionType ReportRegion.IReportContentsViewModel.TransactionType { get { return ReportRegion.TransactionType.打印; } }
         public FormProcessor_TaskTableTemplate Fp
         {
             get { return fp; }

@@ -247,8 +247,7 @@ namespace ViewModel.DetailsRegion
                     this.Fp.Task.GetId,
                     this.Fp.SelfMenu.GetId,
                     !(this.Fp.Errors.Contains("已完成") || this.Fp.Errors.Contains("角色校验未通过")));
-                // A new handler is subscribed on every Annex call and never removed, so repeated
-                // opens add further handlers to the shared annex view model.
+                // SetFpInfo drops the handlers of earlier openings, so only this notice is updated.
                 this.taskAnnexDetailViewModel.UpdateViewRequested += (s, e) =>
                 {
                     this.Fp.Task.Annexs = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_TaskAnnex>(e.Annexs);

@@ -79,6 +79,8 @@ namespace ViewModel.MainRegion
 				RecursiveMenu(Menu.Parent_id);
 			}
 
+			template_option_w.Add("task_tabletemplate.TableType='" + (Menu.Name ?? "").Replace("'", "''") + "'");
+			template_option_w.Add("task_tabletemplate.status = 'L'");
 			fps = new ObservableCollection<FormProcessor_ShiWuTaiZhang>();
 			DeleteCommand = new DelegateCommand(OnDelete);
 			AddCommand = new DelegateCommand(OnAdd);

@@ -11,6 +11,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using ViewModel.RowDetailRegion;
 
 namespace ViewModel.MenuRegion
 {
@@ -22,10 +23,11 @@ namespace ViewModel.MenuRegion
         private readonly ICommand menusClickCommand;
         private readonly ICommand menusDoubleClickCommand;
         private readonly ICommand helpDoubleClickCommand;
+        private readonly HelpDetailViewModel helpDetailViewModel;
 
         private readonly ICollection<DatabaseObject_Menu> _currentMenus;
         [ImportingConstructor]
-        public XiTongCaiDanViewModel(IRegionManager regionManager, IEventAggregator eventAggregator)
+        public XiTongCaiDanViewModel(IRegionManager regionManager, IEventAggregator eventAggregator, HelpDetailViewModel helpDetailViewModel)
         {
             if (regionManager == null)
                 throw new ArgumentNullException("regionManager");
@@ -33,6 +35,7 @@ namespace ViewModel.MenuRegion
                 throw new ArgumentNullException("eventAggregator");
             _regionManager = regionManager;
             _eventAggregator = eventAggregator;
+            this.helpDetailViewModel = helpDetailViewModel;
 
             headerClickCommand = new DelegateCommand<TabControl>(HeaderClick);
             menusClickCommand = new DelegateCommand<DatabaseObject_Menu>(MenusClick);
@@ -216,7 +219,9 @@ namespace ViewModel.MenuRegion
         {
             if (menu != null && menu.isSaved() && !StringHelper.IsNullOrWhiteSpace(menu.MainView) && menu.SortType == "table")
             {
-                System.Windows.MessageBox.Show("help");
+                // 与工具栏的“使用说明”相同：打开使用手册
+                helpDetailViewModel.SetFpInfo(_regionManager, _eventAggregator);
+                _regionManager.RequestNavigate("RowDetailRegion", new Uri("/HelpDetailView", UriKind.Relative));
             }
         }
         /// <summary>

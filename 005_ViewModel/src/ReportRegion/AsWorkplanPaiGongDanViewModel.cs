@@ -91,7 +91,7 @@ namespace ViewModel.ReportRegion
     
         private void Print(object parameter)
         {
-           
+            this.Rv.PrintDialog();
         }
         public TransactionInfo TransactionInfo
         {
@@ -166,6 +166,8 @@ namespace ViewModel.ReportRegion
             {
                 Rv.LocalReport.LoadReportDefinition(stream);
             }
+            SetReportParameters("PrintDate");
+            Rv.LocalReport.SetParameters(Parameters);
 
             // Local mode makes the viewer render from LocalReport and its data sources rather than
             // from a report server.

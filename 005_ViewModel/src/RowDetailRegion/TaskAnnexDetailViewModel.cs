@@ -200,6 +200,11 @@ namespace ViewModel.RowDetailRegion
             this._eventAggregator = eventAggregator;
             this._id = id; this._menu_id = menu_id;
             this.NotError = notError;
+            // The panel is shared: the handlers of the editor that opened it before are dropped,
+            // so only the editor that opens it now is updated by it.
+            this.UpdateViewRequested = delegate {
+                return;
+            };
             // GetPosts runs before SubmitCommand is created, and SubmitCommand must exist before
             // the form processor receives it.
             this.GetPosts();

@@ -211,6 +211,12 @@ namespace ViewModel.RowDetailRegion
                 {
                     this.task = value;
                     base.RaisePropertyChanged<DatabaseObject_TaskWorkplan>(() => this.Task);
+                    // The panel is shared: the handlers of the editor that opened it before are
+                    // dropped, so only the editor that opens it now is updated by it.
+                    this.UpdateViewRequested = delegate
+                    {
+                        return;
+                    };
                     // Changing the task reloads the candidates straight away, so the login objects
                     // must already be initialised by then.
                     this.GetDusers();
