@@ -123,11 +123,11 @@ namespace EvdeNexDesktop.Tests
             {
                 var properties = new Dictionary<string, Dictionary<string, string>>
                 {
-                    { "stock_id", new Dictionary<string, string> { { "value", "9" }, { "type", "long" } } },
-                    { "riqi", new Dictionary<string, string> { { "value", riqi.ToString("yyyy-MM-dd HH:mm:ss") }, { "type", "datetime" } } },
-                    { "cjdx_low", new Dictionary<string, string> { { "value", flags[0] }, { "type", "int" } } },
-                    { "cjdx_high", new Dictionary<string, string> { { "value", flags[1] }, { "type", "int" } } },
-                    { "cjdx_mid", new Dictionary<string, string> { { "value", flags[2] }, { "type", "int" } } },
+                    { "stock_id", NetTcpDatabaseObjectsClientTests.P("9", "long") },
+                    { "riqi", NetTcpDatabaseObjectsClientTests.P(riqi.ToString("yyyy-MM-dd HH:mm:ss"), "datetime") },
+                    { "cjdx_low", NetTcpDatabaseObjectsClientTests.P(flags[0], "int") },
+                    { "cjdx_high", NetTcpDatabaseObjectsClientTests.P(flags[1], "int") },
+                    { "cjdx_mid", NetTcpDatabaseObjectsClientTests.P(flags[2], "int") },
                 };
                 ids.Add(NetTcpDatabaseObjectsClient.Save(Settings.DesktopDbName, "stock_cjdx_day", "id", properties));
             }

@@ -28,7 +28,7 @@ namespace EvdeNexDesktop.Tests
         /// <summary>
         /// 与 DatabaseObject.add 相同的属性：value 与 type
         /// </summary>
-        private static Dictionary<string, string> P(string value, string type)
+        internal static Dictionary<string, string> P(string value, string type)
         {
             return new Dictionary<string, string> { { "value", value }, { "type", type } };
         }

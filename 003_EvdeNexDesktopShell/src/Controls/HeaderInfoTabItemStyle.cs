@@ -27,7 +27,6 @@ namespace EvdeNex_Desktop.Controls
                 var close = new FrameworkElementFactory(typeof(Button));
                 close.SetValue(ContentControl.ContentProperty, "×");
                 close.SetValue(FrameworkElement.MarginProperty, new Thickness(6, 0, 0, 0));
-                close.SetValue(FrameworkElement.ToolTipProperty, "关闭");
                 close.SetBinding(ButtonBase.CommandProperty, new Binding("Content.DataContext.MainItemCloseCommand") { RelativeSource = tabItem });
                 close.SetBinding(ButtonBase.CommandParameterProperty, new Binding("Content.DataContext.MainView") { RelativeSource = tabItem });
                 header.AppendChild(close);
