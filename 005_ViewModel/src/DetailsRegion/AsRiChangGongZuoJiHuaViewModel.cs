@@ -609,6 +609,7 @@ namespace ViewModel.DetailsRegion
         void SetFormValue()
         {
             Fp = new FormProcessor_TaskWorkplan(_eventAggregator, DeleteCommand, SubmitCommand, SaveCommand, PrintCommand, transactionInfo.Id, transactionInfo.SelfMainView);
+            SubmitCommand.RaiseCanExecuteChanged();
             if (Fp.Task.isSaved())
             {
                 AnnexCount = Fp.Task.Annexs.Count;

@@ -400,6 +400,7 @@ namespace ViewModel.DetailsRegion
             // through the Fp property change.
             Fp = new FormProcessor_TaskWorkplanPaiGongDan(
                 _eventAggregator, DeleteCommand, SubmitCommand, SaveCommand, PrintCommand, transactionInfo.Id, transactionInfo.SelfMainView);
+            SubmitCommand.RaiseCanExecuteChanged();
             // Unsaved records have no stored attachments, so the count is forced to 0.
             if ((Fp.Task as DatabaseObject).isSaved())
             {

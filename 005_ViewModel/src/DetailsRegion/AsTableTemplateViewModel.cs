@@ -276,6 +276,7 @@ namespace ViewModel.DetailsRegion
         {
             Fp = new FormProcessor_TaskTableTemplate(
                 _eventAggregator, DeleteCommand, SubmitCommand, SaveCommand, PrintCommand, transactionInfo.Id, transactionInfo.SelfMainView);
+            SubmitCommand.RaiseCanExecuteChanged();
             if ((Fp.Task as DatabaseObject).isSaved())
             {
                 AnnexCount = Fp.Task.Annexs.Count;

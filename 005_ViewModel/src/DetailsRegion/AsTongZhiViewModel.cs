@@ -383,6 +383,7 @@ namespace ViewModel.DetailsRegion
         private void SetFormValue()
         {
             this.Fp = new FormProcessor_TaskTongZhi(this._eventAggregator, this.DeleteCommand, this.SubmitCommand, this.SaveCommand, this.PrintCommand, this.transactionInfo.Id, this.transactionInfo.SelfMainView);
+            this.SubmitCommand.RaiseCanExecuteChanged();
             if (this.Fp.Task.isSaved())
             {
                 this.AnnexCount = this.Fp.Task.Annexs.Count;

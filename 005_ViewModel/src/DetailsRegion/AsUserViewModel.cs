@@ -196,6 +196,7 @@ namespace ViewModel.DetailsRegion
             // The form is built for the logged-in user, so the editor can see what that account is
             // allowed to change.
             this.Fp = new FormProcessor_DuserDetails(this._eventAggregator, this.SubmitCommand, this.SaveCommand, this.PrintCommand, Model._InitLoginDatabaseObjects.User, this.transactionInfo.Id);
+            this.SubmitCommand.RaiseCanExecuteChanged();
         }
 
         public bool IsEdit()
