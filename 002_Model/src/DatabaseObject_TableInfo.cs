@@ -114,7 +114,7 @@ namespace Model
 
                     // The name goes into a quoted regclass literal under public, matching the
                     // schema filter above. A table with no comment leaves TableComment unset.
-                    sql = "select obj_description('public." + EscapeSqlLiteral(obj.TableName) + "'::regclass)";
+                    sql = "select obj_description('public." + EscapeSqlLiteral("\"" + obj.TableName.Replace("\"", "\"\"") + "\"") + "'::regclass)";
                     List<Dictionary<String, String>> TableItems2 = DatabaseObject.GetSqlData(CONNECTIONSTRING, TABLE_NAME, sql);
                     if (TableItems2.Count > 0)
                     {
