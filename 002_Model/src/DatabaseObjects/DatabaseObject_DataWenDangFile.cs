@@ -22,6 +22,7 @@ namespace Model.DatabaseObjects
         /// Local source path for upload; it must be set before insert and is not a stored column.
         /// </summary>
         public string PathFilename;
+        private string stagingPath;
 
         public DatabaseObject_DataWenDangFile() : base()
         {
@@ -73,20 +74,21 @@ namespace Model.DatabaseObjects
         }
 
         /// <summary>
-        /// The file is uploaded to /tmp under its own name first; a false result stops the insert.
+        /// The file is uploaded to /tmp under a unique name first; a false result stops the insert.
         /// </summary>
         protected override bool preInsert()
         {
-            return WcfClient.NetTcpDatabaseObjectsClient.UploadFile(this.PathFilename, "/tmp/" + this.Filename);
+            this.stagingPath = "/tmp/" + Guid.NewGuid().ToString("N") + "_" + this.Filename;
+            return WcfClient.NetTcpDatabaseObjectsClient.UploadFile(this.PathFilename, this.stagingPath);
         }
 
         /// <summary>
-        /// The move runs after insert because the target name needs the new id; two uploads with
-        /// the same file name can collide in /tmp.
+        /// The move runs after insert because the target name needs the new id; each upload uses
+        /// its own staging name in /tmp.
         /// </summary>
         protected override bool postInsert()
         {
-            return WcfClient.NetTcpDatabaseObjectsClient.MoveFile("/tmp/" + this.Filename, serviceDataPath + this.GetId.ToString());
+            return WcfClient.NetTcpDatabaseObjectsClient.MoveFile(this.stagingPath, serviceDataPath + this.GetId.ToString());
         }
 
         /// <summary>
