@@ -276,7 +276,7 @@ namespace Model.DatabaseObjects
             long menuId = id;
             menuIds.Add(menuId);
 
-            while (menuId > 0)
+            while (menuId > 0 && menuId != long.MaxValue)
             {
                 menuId = getPreviousMenuId(menuId);
                 menuIds.Add(menuId);
