@@ -170,8 +170,10 @@ namespace Model.DatabaseObjects
         {
             // Builds a single IN filter; entries that are not whole numbers are dropped before
             // joining, so {"3","x","7"} becomes "menus_helps.menu_id IN (3,7)".
+            var ids = in_select.Where(s => long.TryParse(s, out long n)).ToList();
+            if (ids.Count == 0) return new List<DatabaseObject_MenuHelp>();
             var where = new Dictionary<string, List<string>>();
-            where.Add("where", new List<string>() { "menus_helps.menu_id IN (" + string.Join(",", in_select.Where(s => long.TryParse(s, out long n))) + ")" });
+            where.Add("where", new List<string>() { "menus_helps.menu_id IN (" + string.Join(",", ids) + ")" });
             string sql = _GetBaseQueryString(where, TABLE_NAME, ID_FIELD);
             // The query runs against the fixed "evdenexweb" database named in the constant above.
             List<Dictionary<string, string>> resultset = GetSqlData("evdenexweb", TABLE_NAME, sql);
