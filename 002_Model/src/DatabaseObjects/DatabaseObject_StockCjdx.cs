@@ -1063,19 +1063,18 @@ namespace Model.DatabaseObjects
                 }
 
                 var iProportion = 0;
-                // Unlike the half-open bands above, this check includes both edges. A value
-                // sitting on a boundary such as 5 is tested against both neighbouring bands and is
-                // flagged if either one qualifies.
+                // Like the bands above, this check is half-open, so a value sitting on a boundary
+                // such as 5 is tested against the band that counted it, [5,10), only.
                 for (var index = 5; index <= 100; iProportion += 5, index += 5)
                 {
-                    if (stock.MaxVolumePriceProportion >= iProportion && stock.MaxVolumePriceProportion <= index
+                    if (stock.MaxVolumePriceProportion >= iProportion && stock.MaxVolumePriceProportion < index
                         && maxRange.Keys.Contains(new KeyValuePair<int, int>(iProportion, index))
                         && maxRange[new KeyValuePair<int, int>(iProportion, index)].Contains(stock.MaxVolumePriceRange))
                     {
                         stock.IsMaxCyq = true;
                     }
 
-                    if (stock.ClosePriceProportion >= iProportion && stock.ClosePriceProportion <= index
+                    if (stock.ClosePriceProportion >= iProportion && stock.ClosePriceProportion < index
                         && closeRange.Keys.Contains(new KeyValuePair<int, int>(iProportion, index))
                         && closeRange[new KeyValuePair<int, int>(iProportion, index)].Contains(stock.ClosePriceRange))
                     {
@@ -1083,7 +1082,7 @@ namespace Model.DatabaseObjects
                     }
 
                     // The Cyq flag depends only on the band. No range label has to match here.
-                    if (stock.Cyq >= iProportion && stock.Cyq <= index
+                    if (stock.Cyq >= iProportion && stock.Cyq < index
                         && cyqRange.Contains(new KeyValuePair<int, int>(iProportion, index)))
                     {
                         stock.IsCyq = true;
@@ -1122,8 +1121,12 @@ namespace Model.DatabaseObjects
                 stockIndex.Days.Add(day);
             }
 
-            // This needs at least one index row. With none, LastOrDefault returns null and reading
-            // StockCurrency throws.
+            // With no index row on or before the start date there is nothing to calculate, and the
+            // index is returned with no flag set.
+            if (indexs.Count == 0)
+            {
+                return stockIndex;
+            }
             stockIndex.Currency = indexs.LastOrDefault().StockCurrency;
 
             //计算极度三函数
