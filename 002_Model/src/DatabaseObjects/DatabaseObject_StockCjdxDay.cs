@@ -658,9 +658,8 @@ namespace Model.DatabaseObjects
             {
                 // Earliest day on which at least one record has a low, high or mid flag above
                 // zero. Earlier days are dropped from the result, so leading days with only unset
-                // flags never appear. Callers must make sure some day has a flag set: Min over an
-                // empty sequence throws InvalidOperationException.
-                DateTime sDate = rows.Where(w => (int.Parse(w["cjdx_low"]) > 0 || int.Parse(w["cjdx_high"]) > 0 || int.Parse(w["cjdx_mid"]) > 0 )).Select(s => DateTime.Parse(s["riqi"]).Date).Min();
+                // flags never appear. When no day has a flag set, the result stays empty.
+                DateTime sDate = rows.Where(w => (int.Parse(w["cjdx_low"]) > 0 || int.Parse(w["cjdx_high"]) > 0 || int.Parse(w["cjdx_mid"]) > 0 )).Select(s => DateTime.Parse(s["riqi"]).Date).DefaultIfEmpty(DateTime.MaxValue).Min();
                 foreach (var row in rows)
                 {
                     DateTime riqi = DateTime.Parse(row["riqi"]).Date;
@@ -715,12 +714,16 @@ namespace Model.DatabaseObjects
         public static Dictionary<long, List<DatabaseObject_StockCjdxDay>> GetPostForSql(List<string> options_w , int dayInterval = 1 )
         {
             // Any dayInterval below 1 selects one day relative to the latest stored date. For
-            // example, with a latest day of 2 Mar, 0 selects 2 Mar and -1 selects 1 Mar, which is
-            // a calendar day, not a trading day. The default of 1 adds no date filter.
+            // example, with a latest day of 2 Mar, 0 selects 2 Mar and -1 selects the latest
+            // stored date before it, the previous trading day. The default of 1 adds no date
+            // filter.
             if (dayInterval < 1)
             {
                 DateTime curDate = GetMaxDate(new Dictionary<string, List<string>>(), "riqi");
-                curDate = curDate.AddDays(dayInterval) ;
+                for (int d = 0; d > dayInterval; d--)
+                {
+                    curDate = GetMaxDate(new Dictionary<string, List<string>>() { { "where", new List<string>() { "stock_cjdx_day.riqi < '" + curDate.ToString("yyyy-MM-dd") + "'::date" } } }, "riqi");
+                }
                 // This appends to the caller's list, so the same list passed twice carries the
                 // earlier date condition forward.
                 options_w.Add( "stock_cjdx_day.riqi = '" + curDate.ToString("yyyy-MM-dd") + "'::date" );
