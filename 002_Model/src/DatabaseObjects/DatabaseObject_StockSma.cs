@@ -1117,21 +1117,20 @@ namespace Model.DatabaseObjects
                 int start = 0;
                 for (int a = 5; a <= 100; a += 5)
                 {
-                    // The upper bound here is inclusive (<= a), while binning used < b. A value on
-                    // a boundary, such as 10, is tested against both 5–10 and 10–15, and either
-                    // one can set the flag. A value of 100 can match the 95–100 bin even though no
-                    // history day of 100 was counted in it.
-                    if (stock.MaxVolumePriceProportion >= start && stock.MaxVolumePriceProportion <= a && maxRanges.Keys.Contains(new KeyValuePair<int, int>(start, a)) && maxRanges[new KeyValuePair<int, int>(start, a)].Contains(stock.MaxVolumePriceRange))
+                    // The upper bound here is exclusive (< a), as in the binning above. A value on
+                    // a boundary, such as 10, is tested against 10–15 only, and a value of 100
+                    // matches no bin.
+                    if (stock.MaxVolumePriceProportion >= start && stock.MaxVolumePriceProportion < a && maxRanges.Keys.Contains(new KeyValuePair<int, int>(start, a)) && maxRanges[new KeyValuePair<int, int>(start, a)].Contains(stock.MaxVolumePriceRange))
                     {
                         stock.IsMaxCyq = true;
                     }
-                    if (stock.ClosePriceProportion >= start && stock.ClosePriceProportion <= a && closeRanges.Keys.Contains(new KeyValuePair<int, int>(start, a)) && closeRanges[new KeyValuePair<int, int>(start, a)].Contains(stock.ClosePriceRange))
+                    if (stock.ClosePriceProportion >= start && stock.ClosePriceProportion < a && closeRanges.Keys.Contains(new KeyValuePair<int, int>(start, a)) && closeRanges[new KeyValuePair<int, int>(start, a)].Contains(stock.ClosePriceRange))
                     {
                         stock.IsCloseCyq = true;
                     }
                     // Cyq is a double, so fractional values such as 4.9 fall inside bin 0–5 and
                     // compare correctly against the int bounds.
-                    if (stock.Cyq >= start && stock.Cyq <= a && _cyqRatio.Contains(new KeyValuePair<int, int>(start, a)))
+                    if (stock.Cyq >= start && stock.Cyq < a && _cyqRatio.Contains(new KeyValuePair<int, int>(start, a)))
                     {
                         stock.IsCyq = true;
                     }
@@ -1493,8 +1492,12 @@ namespace Model.DatabaseObjects
                 new_item.StockAmount = Convert.ToDecimal(item.StockAmount);
                 new_itme.Days.Add(new_item);
             }
-            // LastOrDefault returns null when no index row is on or before the start date, and
-            // reading StockCurrency then throws.
+            // With no index row on or before the start date there is nothing to calculate, and the
+            // index is returned with no flag set.
+            if (__shAIndex.Count == 0)
+            {
+                return new_itme;
+            }
             new_itme.Currency = __shAIndex.LastOrDefault().StockCurrency;
 
             // 计算它的状态
