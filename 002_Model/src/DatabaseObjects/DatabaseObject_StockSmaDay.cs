@@ -185,8 +185,8 @@ namespace Model.DatabaseObjects
 
         /// <summary>
         /// Returns rows grouped by stock_id, each list in date order. dayInterval of 0 limits the
-        /// query to the latest date. A negative value moves that many calendar days back from it,
-        /// so -1 on a Monday gives Sunday, which is not a trading day.
+        /// query to the latest date. A negative value moves that many trading days (dates present
+        /// in the table) back from it.
         /// </summary>
         public static Dictionary<long, List<DatabaseObject_StockSmaDay>> GetPostForSql(List<string> options_w, int dayInterval = 1)
         {
@@ -196,10 +196,12 @@ namespace Model.DatabaseObjects
             {
                 //最大日期
                 DateTime maxDate = GetMaxDate(new Dictionary<string, List<string>>(), "riqi");
-                // This is calendar-day arithmetic on the latest date, not a trading-day step. If
-                // the table is empty, maxDate is DateHelper.MinValue, and adding negative days may
-                // throw ArgumentOutOfRangeException.
-                maxDate = maxDate.AddDays(dayInterval);
+                // Each step takes the latest stored date before the current one, so it moves by
+                // trading days. If the table is empty, maxDate stays DateHelper.MinValue.
+                for (int d = 0; d > dayInterval; d--)
+                {
+                    maxDate = GetMaxDate(new Dictionary<string, List<string>>() { { "where", new List<string>() { "stock_sma_day.riqi < '" + maxDate.ToString("yyyy-MM-dd") + "'::date" } } }, "riqi");
+                }
                 // The date condition is added to the caller's options_w list, so a list reused
                 // between calls builds up several date filters.
                 options_w.Add("stock_sma_day.riqi = '" + maxDate.ToString("yyyy-MM-dd") + "'::date");
