@@ -150,6 +150,7 @@ namespace Model.DatabaseObjects
             // Runs after the row is read, so the stored divisionid can pick the matching menu; an
             // id not in the list gives null and keeps the name empty.
             Division = divisions.Where(w => w.GetId == DivisionId).FirstOrDefault();
+            if (Division == null) { DivisionName = string.Empty; }
             return true;
         }
 
@@ -170,6 +171,7 @@ namespace Model.DatabaseObjects
             foreach (var item in infors)
             {
                 infors[item.Key].Division = divisions.Where(w => w.GetId == item.Value.DivisionId).FirstOrDefault();
+                if (infors[item.Key].Division == null) { infors[item.Key].DivisionName = string.Empty; }
                 // IsIndex numbers rows from 1 in the order the dictionary yields them, for
                 // display.
                 infors[item.Key].IsIndex = i; i++;
@@ -194,8 +196,10 @@ namespace Model.DatabaseObjects
                     info.TmpId = contents[i][ID_FIELD].IsNullOrWhiteSpace() ? 0 : long.Parse(contents[i][ID_FIELD]);
                     info.Task_id = contents[i]["task_id"].IsNullOrWhiteSpace() ? 0 : long.Parse(contents[i]["task_id"]);
                     // These records are built field by field and postLoad does not run, so
-                    // Division is not refreshed from this id here.
+                    // Division is refreshed from this id here.
                     info.DivisionId = contents[i]["divisionid"].IsNullOrWhiteSpace() ? 0 : long.Parse(contents[i]["divisionid"]);
+                    info.Division = info.Divisions.Where(w => w.GetId == info.DivisionId).FirstOrDefault();
+                    if (info.Division == null) { info.DivisionName = string.Empty; }
 
                     list.Add(info);
                 }
