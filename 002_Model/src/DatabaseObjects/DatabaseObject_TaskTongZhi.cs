@@ -319,15 +319,18 @@ namespace Model.DatabaseObjects
                     o.Duser_id = StringHelper.IsNullOrWhiteSpace(sqldatas[i]["duser_id"]) ? 0L : long.Parse(sqldatas[i]["duser_id"]);
                     o.Agency_id = StringHelper.IsNullOrWhiteSpace(sqldatas[i]["agency_id"]) ? 0L : long.Parse(sqldatas[i]["agency_id"]);
                     o.Division_id = StringHelper.IsNullOrWhiteSpace(sqldatas[i]["division_id"]) ? 0L : long.Parse(sqldatas[i]["division_id"]);
-                    // Convert.ToDateTime throws on an empty string, so every row needs all three
-                    // date columns filled.
+                    // Convert.ToDateTime throws on an empty string, so every row needs both
+                    // timestamp columns filled.
                     o.Ts_created = Convert.ToDateTime(sqldatas[i]["ts_created"]);
                     o.Ts_update = Convert.ToDateTime(sqldatas[i]["ts_update"]);
                     o.Status = sqldatas[i]["status"];
                     o.BianHao = StringHelper.IsNullOrWhiteSpace(sqldatas[i]["bianhao"]) ? 0 : int.Parse(sqldatas[i]["bianhao"]);
                     o.Title = sqldatas[i]["title"];
                     o.Content = sqldatas[i]["content"];
-                    o.Submitdate = Convert.ToDateTime(sqldatas[i]["submitdate"]);
+                    if (!StringHelper.IsNullOrWhiteSpace(sqldatas[i]["submitdate"]))
+                    {
+                        o.Submitdate = Convert.ToDateTime(sqldatas[i]["submitdate"]);
+                    }
                     // The key comes from TmpId. Two rows with the same id, or two with a blank id
                     // (0), make Add throw.
                     data.Add(o.GetId, o);
