@@ -196,11 +196,11 @@ namespace Model.DatabaseObjects
 		[Infrastructure.Attribute.CnColumnName("稳定页")]
 		public bool Is_stable {
 			get {
-				return bool.Parse(this["is_stable"]);
+				return this["is_stable"] == "1" || (this["is_stable"] != "0" && bool.Parse(this["is_stable"]));
 			}
 			set {
 
-				// Writes "1" or "0", and the getter reads the column back with bool.Parse.
+				// Writes "1" or "0", and the getter reads "1"/"0" back directly, other text with bool.Parse.
 				this["is_stable"] = value ? "1" : "0";
 
 			}
@@ -209,7 +209,7 @@ namespace Model.DatabaseObjects
 		[Infrastructure.Attribute.CnColumnName("是否模型层")]
 		public bool Module {
 			get {
-				return bool.Parse(this["module"]);
+				return this["module"] == "1" || (this["module"] != "0" && bool.Parse(this["module"]));
 			}
 			set {
 
