@@ -428,9 +428,13 @@ namespace Model
         /// </summary>
         protected void ValidateEmail(string newEmailValue, bool throwException, string message)
         {
-            // An empty e-mail address is allowed and returns without touching Errors, so an error
-            // set by an earlier bad value stays until a valid address clears it.
-            if (StringHelper.IsNullOrWhiteSpace(newEmailValue)) return;
+            // An empty e-mail address is allowed, so any error set by an earlier bad value is
+            // cleared before returning.
+            if (StringHelper.IsNullOrWhiteSpace(newEmailValue))
+            {
+                RemoveError(message);
+                return;
+            }
 
             try
             {
