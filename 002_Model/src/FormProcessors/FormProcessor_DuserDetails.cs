@@ -170,7 +170,7 @@ namespace Model.FormProcessors
                     this.RaisePropertyChanged(() => this.AgencyMenu);
                 }
                 DivisionMenus = _InitLoginDatabaseObjects.Menus.Values
-                   .Where(w => w.Parent_id == agencyMenu.GetId).ToList();
+                   .Where(w => agencyMenu != null && w.Parent_id == agencyMenu.GetId).ToList();
             }
         }
 
@@ -202,7 +202,7 @@ namespace Model.FormProcessors
                     this.RaisePropertyChanged(() => this.DivisionMenu);
                 }
                 DepartmentMenus = _InitLoginDatabaseObjects.Menus.Values
-                   .Where(w => w.Parent_id == divisionMenu.GetId).ToList();
+                   .Where(w => divisionMenu != null && w.Parent_id == divisionMenu.GetId).ToList();
             }
         }
 
