@@ -155,7 +155,9 @@ namespace Model.FormProcessors {
     public ICommand DeleteFileCommand { get; private set; }
     public ICommand SaveCommand { get; private set; }
     void OnSave() {
-      process();
+      if (!process()) {
+        ShowMessageHeader.ShowMessage("错误信息:保存有误!", MessageBoxButton.OK, MessageBoxImage.Asterisk, "提示信息");
+      }
     }
     void OnDownFile(object file_id) {
       // The command parameter must be non-null and its text must parse as a long, or this throws
@@ -281,12 +283,12 @@ namespace Model.FormProcessors {
       // every save carries the current time and the template's name.
       this.gongZuoTaiZhang.Ts_update = WcfClient.UnixTimeConverter.CurrentTimeStamp;
       this.gongZuoTaiZhang.TableName = this.template.Name;
-      // The result of Save is ignored, and process always reports true.
-      this.gongZuoTaiZhang.Save();
+      // process reports whether Save succeeded.
+      bool saved = this.gongZuoTaiZhang.Save();
       // The colour is recomputed after saving because the edit may have changed the validity date
       // or the reminder days.
       this.setStatusBackground();
-      return true;
+      return saved;
     }
   }
 
