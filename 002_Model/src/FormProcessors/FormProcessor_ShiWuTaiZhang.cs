@@ -47,7 +47,10 @@ namespace Model.FormProcessors
 
         private void OnSave()
         {
-            process();
+            if (!process())
+            {
+                ShowMessageHeader.ShowMessage("错误信息:保存有误!", MessageBoxButton.OK, MessageBoxImage.Asterisk, "提示信息", true);
+            }
         }
 
         private void OnDownFile(object file_id)
@@ -234,14 +237,14 @@ namespace Model.FormProcessors
             // The table name is taken from the template on each save rather than kept from when
             // the record was loaded.
             shiWuTaiZhang.TableName = template.Name;
-            shiWuTaiZhang.Save(true);
+            bool saved = shiWuTaiZhang.Save(true);
 
             // The colour is worked out again after saving, because an edited validity date or
             // reminder count may have moved the record into or out of the warning window.
             setStatusBackground();
 
-            // Always returns true; the result of Save is not passed on to the caller.
-            return true;
+            // The result of Save is passed on to the caller.
+            return saved;
         }
 
         public long IsIndex
