@@ -417,6 +417,11 @@ namespace Model.FormProcessors
             // every other status the entries must validate first.
             if (notError() || this.Task.Status == "S")
             {
+                if (duser == null)
+                {
+                    return false;
+                }
+
                 Task.Ts_update = UnixTimeConverter.CurrentTimeStamp;
                 Task.DuserId = duser.GetId;
 
