@@ -64,11 +64,13 @@ namespace Model.Helpers
                     // holding 2 pays nothing and adds 2.5 to remainValue.
                     double valueRemove = volume / distinctKeys.Count;
                     double remainValue = 0;
+                    bool anyPaid = false;
                     foreach (var oppositeDay in distinctKeys)
                     {
                         if (this.chipDatas[oppositeDay] >= valueRemove)
                         {
                             this.chipDatas[oppositeDay] -= valueRemove;
+                            anyPaid = true;
                             if (this.chipDatas[oppositeDay] <= 1)
                                 this.chipDatas[oppositeDay] = 0;
                         }
@@ -77,9 +79,10 @@ namespace Model.Helpers
                             remainValue += valueRemove;
                         }
                     }
-                    if (remainValue > 0)
+                    // The unpaid part is spread again over the same set of level keys, only while
+                    // some level paid its share; when none can, the same call would repeat forever.
+                    if (remainValue > 0 && anyPaid)
                     {
-                        // The unpaid part is spread again over the same set of level keys.
                         CalcVolumeRecursive(filterChipDatas, remainValue);
                     }
                 }
