@@ -205,12 +205,12 @@ namespace Model.Helpers
 
 
                 // The count is appended to the end of the same CSV on every successful call. It
-                // has no newline, so repeated calls stack digits onto the last line. A later read
+                // starts on a new line, so repeated calls add one line each. A later read
                 // stops at the trailer row before reaching it only if such a row exists.
                 using (StreamWriter streamWriter = new StreamWriter(fileInfo.FullName, true))
                 {
                     {//写入csv文件行数，方便读取
-                        streamWriter.Write(result.Count.ToString());
+                        streamWriter.Write(Environment.NewLine + result.Count.ToString());
                     }
                 }
                 return result;
@@ -382,12 +382,12 @@ namespace Model.Helpers
                         return null;//csv文件中不包含查询日期
                     }
                 }
-                // Appends the kept-row count to the source file without a newline, on every
+                // Appends the kept-row count to the source file on a new line, on every
                 // successful call.
                 using (StreamWriter streamWriter = new StreamWriter(fileInfo.FullName, true))
                 {
                     {//写入csv文件行数，方便读取
-                        streamWriter.Write(result.Count.ToString());
+                        streamWriter.Write(Environment.NewLine + result.Count.ToString());
                     }
                 }
                 return result;
