@@ -23,7 +23,7 @@ namespace Model.Templater {
                 var properties = obj.GetType().GetProperties().Where(w => w.Name == field).ToList();
                 float _value;
                 if (properties.Count > 0) {
-                    if (float.TryParse(properties.FirstOrDefault().GetValue(obj).ToString(), out _value)) {
+                    if (float.TryParse(properties.FirstOrDefault().GetValue(obj)?.ToString(), out _value)) {
                         _sum += _value;
                         }
                     }
