@@ -57,10 +57,10 @@ namespace EvdeNex_Desktop.Shell
                 password = CreateMD5.getMd5Hash(Marshal.PtrToStringBSTR(p));
             }
             _InitLoginDatabaseObjects.Agency = (DatabaseObject_Menu)txtAgency.SelectedValue;
-            if (StringHelper.IsNullOrWhiteSpace(_InitLoginDatabaseObjects.Agency.Name) || StringHelper.IsNullOrWhiteSpace(txtUserName.Text) || StringHelper.IsNullOrWhiteSpace(password))
+            if (_InitLoginDatabaseObjects.Agency == null || StringHelper.IsNullOrWhiteSpace(_InitLoginDatabaseObjects.Agency.Name) || StringHelper.IsNullOrWhiteSpace(txtUserName.Text) || StringHelper.IsNullOrWhiteSpace(password))
             {
                 string a = "请输入 ";
-                if (StringHelper.IsNullOrWhiteSpace(_InitLoginDatabaseObjects.Agency.Name))
+                if (_InitLoginDatabaseObjects.Agency == null || StringHelper.IsNullOrWhiteSpace(_InitLoginDatabaseObjects.Agency.Name))
                 {
                     a = a + "机构名称 ";
                     FocusManager.SetFocusedElement(this, txtAgency);
