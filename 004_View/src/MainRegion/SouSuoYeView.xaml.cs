@@ -113,6 +113,10 @@ namespace View.MainRegion
                         {
                             table.IsSelected = true;
                         }
+                        else
+                        {
+                            table.IsSelected = false;
+                        }
                         var dbSelectIdItem = new DbSelectIdItem(table.GetId, table.Name, table.IsSelected);
                         selectIdDialog.DbSelectIdItems.Add(dbSelectIdItem);
                     }
