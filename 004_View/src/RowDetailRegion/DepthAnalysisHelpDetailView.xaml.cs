@@ -22,6 +22,7 @@ namespace View.RowDetailRegion
     public partial class DepthAnalysisHelpDetailView : UserControl
     {
         List<DatabaseObject_Menu> tableMenus = new List<DatabaseObject_Menu>();
+        private XpsDocument xpsDocument;
         public string Title
         {
             get
@@ -90,7 +91,9 @@ namespace View.RowDetailRegion
 
                     thizWord.SaveAsRTF();
 
-                    string xpsFile = Directory.GetCurrentDirectory() + "/Startup/Xps/UserManual.xps";
+                    // The help view keeps UserManual.xps open while it is shown, so this view
+                    // writes and keeps its own file.
+                    string xpsFile = Directory.GetCurrentDirectory() + "/Startup/Xps/DepthAnalysis.xps";
 
                     ConvertWordDocToXPSDoc(fi.FullName, xpsFile);
                 }
@@ -121,11 +124,10 @@ namespace View.RowDetailRegion
             thizWord.SaveAsXps();
 
             //Load XPS Document
-            using (XpsDocument xpsDoc = new XpsDocument(xpsFile, FileAccess.Read, System.IO.Packaging.CompressionOption.NotCompressed))
-            {
-                FixedDocumentSequence fixDocSeq = xpsDoc.GetFixedDocumentSequence();
-                documentViewer.Document = fixDocSeq;
-            }
+            // The package is kept open in a field so the viewer can load pages on demand.
+            xpsDocument = new XpsDocument(xpsFile, FileAccess.Read, System.IO.Packaging.CompressionOption.NotCompressed);
+            FixedDocumentSequence fixDocSeq = xpsDocument.GetFixedDocumentSequence();
+            documentViewer.Document = fixDocSeq;
         }
     }
 }
