@@ -25,6 +25,8 @@ namespace View.RowDetailRegion
     {
         private List<DatabaseObject_Menu> tableMenus = new List<DatabaseObject_Menu>();
 
+        private XpsDocument helpXpsDoc;
+
         public HelpDetailView()
         {
             InitializeComponent();
@@ -193,13 +195,10 @@ namespace View.RowDetailRegion
             w.SaveAsXps();
 
             // show converted XPS document in DocumentViewer
-            using (XpsDocument xpsDoc = new XpsDocument(xpsFile, FileAccess.Read, CompressionOption.NotCompressed))
-            {
-                FixedDocumentSequence fds = xpsDoc.GetFixedDocumentSequence();
-                // The sequence is assigned inside the using block, while the package is still
-                // open.
-                documentViewer.Document = fds;
-            }
+            helpXpsDoc = new XpsDocument(xpsFile, FileAccess.Read, CompressionOption.NotCompressed);
+            FixedDocumentSequence fds = helpXpsDoc.GetFixedDocumentSequence();
+            // The package is kept open in a field so the viewer can load pages on demand.
+            documentViewer.Document = fds;
         }
 
         [Import]
