@@ -42,6 +42,7 @@ namespace View.RowDetailRegion
 
             // Closing this popup in any way other than btnLogin also closes the main window, and
             // so the application.
+            parentWindow.Closed -= ParentWindow_Closed;
             parentWindow.Closed+= ParentWindow_Closed;        
         }
 
@@ -63,8 +64,7 @@ namespace View.RowDetailRegion
         {
 
 
-            // Loaded adds this handler again each time it fires, and this line removes only one
-            // subscription.
+            // Loaded keeps a single subscription on the window, and this line removes it.
             parentWindow.Closed -= ParentWindow_Closed;
             parentWindow.Close();
 
