@@ -200,7 +200,10 @@ namespace ViewModel.MainRegion
                     // Moving the date reruns the 30-day depth analysis right away. OnPreviousDay
                     // and OnNextDay set DayInterval first, which reloads the list, and then this
                     // date, so one click triggers both queries.
-                    OnDepthAnalysis();
+                    if (startDateTime.HasValue)
+                    {
+                        OnDepthAnalysis();
+                    }
                 }
             }
         }
