@@ -474,6 +474,11 @@ namespace ViewModel.MainRegion
             {
                 MessageBox.Show("请选择台账", "错误信息");
             }
+            else if (this.division == null)
+            {
+                TaskCount = 0;
+                Fps = new ObservableCollection<FormProcessor_GongZuoTaiZhang>();
+            }
             else
             {
                 this.options = new List<string>();
@@ -587,7 +592,7 @@ namespace ViewModel.MainRegion
             // division.
             if (this.IsDuserRole)
             {
-                this.IsSetDuserRole = division.GetId == _InitLoginDatabaseObjects.Duser.Division_id;
+                this.IsSetDuserRole = division != null && division.GetId == _InitLoginDatabaseObjects.Duser.Division_id;
             }
         }
 
@@ -669,6 +674,10 @@ namespace ViewModel.MainRegion
                 {
                     this.division = value;
                     RaisePropertyChanged(() => this.Division);
+                    if (this.IsDuserRole)
+                    {
+                        this.IsSetDuserRole = value != null && value.GetId == _InitLoginDatabaseObjects.Duser.Division_id;
+                    }
                     OnOpen();
                 }
             }
