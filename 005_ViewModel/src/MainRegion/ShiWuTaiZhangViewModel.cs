@@ -584,6 +584,12 @@ namespace ViewModel.MainRegion
 				{
 					division = value;
 					RaisePropertyChanged(() => Division);
+					if (IsDuserRole)
+					{
+						// Editing is allowed only while the selected department is the user's own
+						// department.
+						IsSetDuserRole = division.GetId == _InitLoginDatabaseObjects.Duser.Division_id;
+					}
 					// A change of department reloads the records at once, because GetPosts filters
 					// by division id.
 					OnOpen();
