@@ -58,12 +58,15 @@ namespace ViewModel.MenuRegion
                     Menus = list;
                     // 当前系统菜单的子类
                     _currentMenus = _InitLoginDatabaseObjects.Menus.Values.Where(w => w.Parent_id == Menus.FirstOrDefault().GetId).ToList();
-                    // Throws if that first menu has no children, because ElementAt(0) needs at
+                    // Skipped if that first menu has no children, because ElementAt(0) needs at
                     // least one.
-                    _InitLoginDatabaseObjects.HistoryMenus.Add(_currentMenus.ElementAt(0));
-                    // Opens the first default page at startup through the same event the sidebar
-                    // handles.
-                    _eventAggregator.GetEvent<MainViewSelectedEvent>().Publish(_currentMenus.ElementAt(0).MainView);
+                    if (_currentMenus.Count > 0)
+                    {
+                        _InitLoginDatabaseObjects.HistoryMenus.Add(_currentMenus.ElementAt(0));
+                        // Opens the first default page at startup through the same event the sidebar
+                        // handles.
+                        _eventAggregator.GetEvent<MainViewSelectedEvent>().Publish(_currentMenus.ElementAt(0).MainView);
+                    }
                 }
             }
             _eventAggregator.GetEvent<MenuTreeViewSelectedEvent>().Subscribe(OnSetMenutTreeViewSelect, ThreadOption.UIThread);
