@@ -49,7 +49,7 @@ namespace ViewModel.RowDetailRegion
             this._regionManager = regionManager;
             this._eventAggregator = eventAggregator;
 
-            // Hidden until a group with key 0 is reached; if no such group comes first, the host
+            // Hidden until a group with key 0 is reached; if there is no such group, the host
             // stays collapsed.
             LowHost.Visibility = System.Windows.Visibility.Collapsed;
 
@@ -95,11 +95,11 @@ namespace ViewModel.RowDetailRegion
                 // that are then dropped.
                 ChartControls.DataAnalyzeZedGraph daz = new ChartControls.DataAnalyzeZedGraph(stocls, cyq, "sma");
 
-                    // Only the group with key 0 is shown. Any other key ends the whole method, so
-                    // groups enumerated after a non-zero key are never processed.
+                    // Only the group with key 0 is shown. Any other key is skipped, and the
+                    // remaining groups are still processed.
                     if (of.Key != 0)
                     {
-                        return;
+                        continue;
                     }
                     LowHost.Visibility = System.Windows.Visibility.Visible;
                     LowHost.Child = daz;
