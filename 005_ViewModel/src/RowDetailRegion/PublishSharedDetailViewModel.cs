@@ -85,11 +85,13 @@ namespace ViewModel.RowDetailRegion
                             Dictionary<string, string> dicFiles = new Dictionary<string, string>();
                             foreach (DatabaseObject_TaskAnnex _annex in tz.Annexs)
                             {
-                                // Dictionary.Add throws on a repeated file name, so two
-                                // attachments with the same name abort the whole load. The value
+                                // A repeated file name gets the record id before its extension,
+                                // so every attachment stays listed and downloads under a usable
+                                // name. The value
                                 // is the service path with the record id appended, for example a
                                 // path ending in "annex/" and id 42 give "annex/42".
-                                dicFiles.Add(_annex.Filename, _annex.ServiceAnnexPath + _annex.GetId);
+                                string annexKey = dicFiles.ContainsKey(_annex.Filename) ? System.IO.Path.GetFileNameWithoutExtension(_annex.Filename) + "(" + _annex.GetId + ")" + System.IO.Path.GetExtension(_annex.Filename) : _annex.Filename;
+                                dicFiles[annexKey] = _annex.ServiceAnnexPath + _annex.GetId;
                             }
                             this.QingDan.Files = dicFiles;
                         }
@@ -114,7 +116,10 @@ namespace ViewModel.RowDetailRegion
                             {
                                 // Document files use the class-wide serviceDataPath rather than a
                                 // per-file path, with the file id appended.
-                                dicFiles.Add(_file.Filename, DatabaseObject_DataWenDangFile.serviceDataPath + _file.GetId);
+                                // A repeated file name gets the file id before its extension, as
+                                // for notices.
+                                string fileKey = dicFiles.ContainsKey(_file.Filename) ? System.IO.Path.GetFileNameWithoutExtension(_file.Filename) + "(" + _file.GetId + ")" + System.IO.Path.GetExtension(_file.Filename) : _file.Filename;
+                                dicFiles[fileKey] = DatabaseObject_DataWenDangFile.serviceDataPath + _file.GetId;
                             }
                             this.QingDan.Files = dicFiles;
                         }
