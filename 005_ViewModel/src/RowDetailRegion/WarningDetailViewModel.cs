@@ -74,9 +74,14 @@ namespace ViewModel.RowDetailRegion
 
                     foreach (DatabaseObject_TaskAnnex item in dotz.Annexs)
                     {
-                        // File names act as keys, so two attachments with the same name make Add
-                        // throw.
-                        annexDt.Add(item.Filename, item.ServiceAnnexPath + item.GetId.ToString());
+                        // File names act as keys; a repeated name gets the attachment id before
+                        // its extension so every attachment stays listed.
+                        string annexKey = item.Filename;
+                        if (annexDt.ContainsKey(annexKey))
+                        {
+                            annexKey = System.IO.Path.GetFileNameWithoutExtension(item.Filename) + "(" + item.GetId.ToString() + ")" + System.IO.Path.GetExtension(item.Filename);
+                        }
+                        annexDt[annexKey] = item.ServiceAnnexPath + item.GetId.ToString();
                     }
 
                     // With no attachments, any existing Files value is left as it was.
