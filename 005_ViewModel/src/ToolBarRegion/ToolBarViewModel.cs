@@ -108,8 +108,9 @@ namespace ViewModel.ToolBarRegion
                 oDatabaseObject_StockCjdxDay.StockAmount = Convert.ToDecimal(shAindex.StockAmount);
                 oDatabaseObject_StockCjdx.Days.Add(oDatabaseObject_StockCjdxDay);
             }
-            // LastOrDefault returns null when there are no rows, so an empty table throws here.
-            oDatabaseObject_StockCjdx.Currency = list.LastOrDefault().StockCurrency;
+            // LastOrDefault returns null when there are no rows, so the currency is only set when rows exist.
+            if (list.Count > 0)
+                oDatabaseObject_StockCjdx.Currency = list.LastOrDefault().StockCurrency;
             // The chart data is set before navigating so the view shows this series when it opens.
             stockChartDetailViewModel.SetSellInfo(_regionManager, _eventAggregator, oDatabaseObject_StockCjdx);
             _regionManager.RequestNavigate("RowDetailRegion", new Uri("/StockCjdxChartDetailView", UriKind.Relative));
