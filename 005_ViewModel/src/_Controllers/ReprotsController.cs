@@ -79,12 +79,19 @@ namespace ViewModel._Controllers
                 }
 
             };
-            // The views removed here are not unregistered from the print composites, and their
-            // close handler never runs, so their print commands stay registered.
-            foreach (var item in reportsRegion.Views)
+            // The close handler of the views removed here never runs, so their print commands
+            // are unregistered from the print composites here.
+            foreach (var item in reportsRegion.Views.ToList())
             {
                 if (item != null)
                 {
+                    var oldModel = item as IReportCompositeViewModel;
+                    if (oldModel != null)
+                    {
+                        ReportModels.Remove(oldModel);
+                        commandProxy.PrintAllDetailsCommand.UnregisterCommand(oldModel.PrintCommand);
+                        commandProxy.PrintDetailCommand.UnregisterCommand(oldModel.PrintCommand);
+                    }
                     reportsRegion.Remove(item);
                 }
             }
