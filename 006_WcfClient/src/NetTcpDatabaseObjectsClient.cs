@@ -813,7 +813,10 @@ namespace WcfClient
             {
                 if (!isRead)
                 {
-                    _databaseResults[entitieName + table][query] = value;
+                    if (_databaseResults.ContainsKey(entitieName + table))
+                    {
+                        _databaseResults[entitieName + table][query] = value;
+                    }
                 }
                 else
                 {
