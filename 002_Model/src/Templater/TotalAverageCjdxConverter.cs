@@ -32,15 +32,15 @@ namespace Model.Templater {
                 yingyelirunlv.Add(((DatabaseObject_StockCjdx)obj).YingYeLiRunLv);
                 jinglirunlv.Add(((DatabaseObject_StockCjdx)obj).JingLiRunLv);
                 }
-            // Average on an empty list throws, so the bound collection must have at least one row;
+            // An empty bound collection averages each indicator as 0;
             // e.g. 1.5 and 2.5 give "2.00".
-            return "利润同比" + string.Format("{0:N2}", System.Convert.ToDecimal(cleanProfitcompare.Average()))
-                 + "｜收入同比" + string.Format("{0:N2}", System.Convert.ToDecimal(incomecompare.Average()))
-                 + "｜权益比" + string.Format("{0:N2}", System.Convert.ToDecimal(quanyibi.Average()))
-                 + "｜净益率" + string.Format("{0:N2}", System.Convert.ToDecimal(jingyilv.Average()))
-                 + "｜毛利率" + string.Format("{0:N2}", System.Convert.ToDecimal(maolilv.Average()))
-                 + "｜营业利润率" + string.Format("{0:N2}", System.Convert.ToDecimal(yingyelirunlv.Average()))
-                 + "｜净利润率" + string.Format("{0:N2}", System.Convert.ToDecimal(jinglirunlv.Average()));
+            return "利润同比" + string.Format("{0:N2}", System.Convert.ToDecimal(cleanProfitcompare.DefaultIfEmpty().Average()))
+                 + "｜收入同比" + string.Format("{0:N2}", System.Convert.ToDecimal(incomecompare.DefaultIfEmpty().Average()))
+                 + "｜权益比" + string.Format("{0:N2}", System.Convert.ToDecimal(quanyibi.DefaultIfEmpty().Average()))
+                 + "｜净益率" + string.Format("{0:N2}", System.Convert.ToDecimal(jingyilv.DefaultIfEmpty().Average()))
+                 + "｜毛利率" + string.Format("{0:N2}", System.Convert.ToDecimal(maolilv.DefaultIfEmpty().Average()))
+                 + "｜营业利润率" + string.Format("{0:N2}", System.Convert.ToDecimal(yingyelirunlv.DefaultIfEmpty().Average()))
+                 + "｜净利润率" + string.Format("{0:N2}", System.Convert.ToDecimal(jinglirunlv.DefaultIfEmpty().Average()));
             }
         public object ConvertBack(object value, Type targetType, object parameter,
                                      System.Globalization.CultureInfo culture) {
