@@ -142,8 +142,10 @@ namespace Model.DatabaseObjects
         /// <returns> 从数据库中所有的帖子或者是与特定条件相匹配的帖子。</returns>
         public static List<DatabaseObject_MenuImage> GetPostsForSql(List<string> in_select)
         {
+            var ids = in_select.Where(s => long.TryParse(s, out long n)).ToList();
+            if (ids.Count == 0) return new List<DatabaseObject_MenuImage>();
             var where = new Dictionary<string, List<string>>();
-            where.Add("where", new List<string>() { "menus_images.menu_id IN (" + string.Join(",", in_select.Where(s => long.TryParse(s, out long n))) + ")" });
+            where.Add("where", new List<string>() { "menus_images.menu_id IN (" + string.Join(",", ids) + ")" });
             string sql = _GetBaseQueryString(where, TABLE_NAME, ID_FIELD);
             List<Dictionary<string, string>> resultset = GetSqlData("evdenexweb", TABLE_NAME, sql);
             List<DatabaseObject_MenuImage> out_posts = new List<DatabaseObject_MenuImage>();
