@@ -116,10 +116,10 @@ namespace Model
         {
             String sql =
             "SELECT "+
-            "    table_catalog AS table_schema,table_name,column_name,CASE WHEN udt_name IN ('int2','int4') THEN 'int' WHEN udt_name = 'int8' THEN 'long' WHEN udt_name = 'float4' THEN 'float' WHEN udt_name = 'float8' THEN 'double' WHEN udt_name = 'numeric' THEN 'decimal' WHEN udt_name IN ('timestamp','timestamptz','date') THEN 'datetime' ELSE udt_name END AS data_type,col_description((table_schema||'.'||table_name)::regclass, ordinal_position) AS column_comment "+
+            "    table_catalog AS table_schema,table_name,column_name,CASE WHEN udt_name IN ('int2','int4') THEN 'int' WHEN udt_name = 'int8' THEN 'long' WHEN udt_name = 'float4' THEN 'float' WHEN udt_name = 'float8' THEN 'double' WHEN udt_name = 'numeric' THEN 'decimal' WHEN udt_name IN ('timestamp','timestamptz','date') THEN 'datetime' ELSE udt_name END AS data_type,col_description((quote_ident(table_schema)||'.'||quote_ident(table_name))::regclass, ordinal_position) AS column_comment "+
             "FROM information_schema.columns "+
             "WHERE "+
-            "   table_schema = 'public' AND table_catalog = '"+EscapeSqlLiteral(dbName)+"' AND table_name = '"+EscapeSqlLiteral(tableName)+"' AND col_description((table_schema||'.'||table_name)::regclass, ordinal_position) != ''";
+            "   table_schema = 'public' AND table_catalog = '"+EscapeSqlLiteral(dbName)+"' AND table_name = '"+EscapeSqlLiteral(tableName)+"' AND col_description((quote_ident(table_schema)||'.'||quote_ident(table_name))::regclass, ordinal_position) != ''";
 
             // Every value comes back as a string keyed by column name, so each key read below must
             // match a name in the SELECT list.
