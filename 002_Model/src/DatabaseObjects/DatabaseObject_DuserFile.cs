@@ -17,6 +17,7 @@ namespace Model.DatabaseObjects
 		/// Local source path read by preInsert for the upload; it is never stored as a column.
 		/// </summary>
 		public string PathFilename;
+		private string stagingPath;
 
 		private const string ID_FIELD = "file_id";
 
@@ -75,15 +76,16 @@ namespace Model.DatabaseObjects
 		/// </summary>
 		protected override bool preInsert()
 		{
-			// Upload goes to the server temp folder under the bare Filename; two inserts with the
-			// same Filename before their move would share one temp file.
-			return NetTcpDatabaseObjectsClient.UploadFile(PathFilename, "/tmp/" + Filename);
+			// Upload goes to the server temp folder under a unique name, so two inserts with the
+			// same Filename before their move do not share one temp file.
+			stagingPath = "/tmp/" + Guid.NewGuid().ToString("N") + "_" + Filename;
+			return NetTcpDatabaseObjectsClient.UploadFile(PathFilename, stagingPath);
 		}
 		protected override bool postInsert()
 		{
 			// Runs after the insert because the row id is needed as the final file name; for id 42
-			// the file moves from /tmp/<Filename> to .../duser/42.
-			return NetTcpDatabaseObjectsClient.MoveFile("/tmp/" + Filename, "/var/www/evdenex/publicdocuments/uploaded-files/desktop/file/duser/" + GetId);
+			// the file moves from its temp name to .../duser/42.
+			return NetTcpDatabaseObjectsClient.MoveFile(stagingPath, "/var/www/evdenex/publicdocuments/uploaded-files/desktop/file/duser/" + GetId);
 		}
 		/// <summary>
 		/// 删除前处理
