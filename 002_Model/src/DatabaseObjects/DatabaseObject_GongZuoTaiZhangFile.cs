@@ -24,6 +24,7 @@ namespace Model.DatabaseObjects
         /// is never saved with the row.
         /// </summary>
         public string PathFilename;
+        private string stagingPath;
 
 
         public DatabaseObject_GongZuoTaiZhangFile()
@@ -97,26 +98,25 @@ namespace Model.DatabaseObjects
         private string TmpPath()
         {
             string name = Filename ?? string.Empty;
-            // Only the part after the last / or \ is kept. For example, C:\docs\a.pdf becomes
-            // /tmp/a.pdf.
+            // Only the part after the last / or \ is kept, behind a unique prefix. For example,
+            // C:\docs\a.pdf becomes /tmp/<guid>_a.pdf.
             name = name.Substring(name.LastIndexOfAny(new[] { '/', '\\' }) + 1);
             // An empty name, "." or ".." gives null, which makes both insert hooks return false.
-            return (name.Length == 0 || name == "." || name == "..") ? null : "/tmp/" + name;
+            return (name.Length == 0 || name == "." || name == "..") ? null : "/tmp/" + Guid.NewGuid().ToString("N") + "_" + name;
         }
 
         protected override bool preInsert()
         {
             // The file is uploaded to the temporary path before the row is written.
-            string tmpPath = TmpPath();
-            return tmpPath != null && NetTcpDatabaseObjectsClient.UploadFile(PathFilename, tmpPath);
+            stagingPath = TmpPath();
+            return stagingPath != null && NetTcpDatabaseObjectsClient.UploadFile(PathFilename, stagingPath);
         }
 
         protected override bool postInsert()
         {
-            string tmpPath = TmpPath();
             // The final server path is named by the new file_id, which exists only after the
             // insert. File id 42 ends in .../gongzuotaizhang/42.
-            return tmpPath != null && NetTcpDatabaseObjectsClient.MoveFile(tmpPath, "/var/www/evdenex/publicdocuments/uploaded-files/desktop/file/gongzuotaizhang/" + GetId.ToString());
+            return stagingPath != null && NetTcpDatabaseObjectsClient.MoveFile(stagingPath, "/var/www/evdenex/publicdocuments/uploaded-files/desktop/file/gongzuotaizhang/" + GetId.ToString());
         }
 
         protected override bool preDelete()
