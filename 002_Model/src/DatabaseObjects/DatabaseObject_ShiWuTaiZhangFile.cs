@@ -103,6 +103,11 @@ namespace Model.DatabaseObjects
         public string PathFilename;
 
         /// <summary>
+        /// 本次上传在服务器临时目录中的路径
+        /// </summary>
+        private string stagingPath;
+
+        /// <summary>
         /// 服务器临时目录中使用的文件名（仅取文件名部分）
         /// </summary>
         private string GetTmpFilename()
@@ -118,7 +123,7 @@ namespace Model.DatabaseObjects
         #endregion 
         #region 自定义事件
         /// <summary>
-        /// Stages the local file in the server's /tmp under its bare name before the row exists.
+        /// Stages the local file in the server's /tmp under a unique name before the row exists.
         /// Returning false is meant to stop the insert, so a failed upload leaves no row.
         /// </summary>
         protected override bool preInsert()//之前 InsertData
@@ -128,9 +133,9 @@ namespace Model.DatabaseObjects
             {
                 return false;
             }
-            // Two uploads with the same bare name share one /tmp path, so a later upload can
-            // overwrite an earlier one before it is moved.
-            if (NetTcpDatabaseObjectsClient.UploadFile(PathFilename, "/tmp/" + tmpFilename))
+            // A unique prefix keeps two uploads with the same bare name apart in /tmp.
+            stagingPath = "/tmp/" + Guid.NewGuid().ToString("N") + "_" + tmpFilename;
+            if (NetTcpDatabaseObjectsClient.UploadFile(PathFilename, stagingPath))
             {
                 return true;
             }
@@ -143,14 +148,7 @@ namespace Model.DatabaseObjects
         /// </summary>
         protected override bool postInsert()//之后 InsertData
         {
-            // Recomputed from Filename, so Filename must be unchanged between preInsert and
-            // postInsert or the move looks for a different /tmp file.
-            string tmpFilename = GetTmpFilename();
-            if (string.IsNullOrEmpty(tmpFilename))
-            {
-                return false;
-            }
-            if (NetTcpDatabaseObjectsClient.MoveFile("/tmp/" + tmpFilename, "/var/www/evdenex/publicdocuments/uploaded-files/desktop/file/shiwutaizhang/" + base.GetId.ToString()))
+            if (NetTcpDatabaseObjectsClient.MoveFile(stagingPath, "/var/www/evdenex/publicdocuments/uploaded-files/desktop/file/shiwutaizhang/" + base.GetId.ToString()))
             {
                 return true;
             }
