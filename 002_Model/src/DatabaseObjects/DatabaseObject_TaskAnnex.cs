@@ -93,17 +93,17 @@ namespace Model.DatabaseObjects
 
 		protected override bool postInsert()
 		{
-			// The temp name must match what UploadFile used, which is Path.GetFileName of the
-			// uploaded path, so Filename has to be set to that bare name.
-			return NetTcpDatabaseObjectsClient.MoveFile(ServiceTmpPath + Filename, ServiceAnnexPath + GetId);
+			// The temp file is the one UploadFile staged on this object.
+			return NetTcpDatabaseObjectsClient.MoveFile(_uploadedFile, ServiceAnnexPath + GetId);
 		}
 		
 		
 		public bool UploadFile(string path)
 		{
-			// Only the file name part is kept, so uploads with the same name from different
-			// folders overwrite each other in the temp folder.
-			return NetTcpDatabaseObjectsClient.UploadFile(path, ServiceTmpPath + Path.GetFileName(path));
+			// Only the file name part is kept, behind a unique prefix, so uploads with the same
+			// name do not overwrite each other in the temp folder.
+			_uploadedFile = ServiceTmpPath + Guid.NewGuid().ToString("N") + "_" + Path.GetFileName(path);
+			return NetTcpDatabaseObjectsClient.UploadFile(path, _uploadedFile);
 		}
 
 		/// <summary>
