@@ -182,7 +182,7 @@ namespace EvdeNexDesktop.Tests
     }
 
     /// <summary>
-    /// 指数分析的换手率（HSL）判断：最新一天与前一天的 27 日、3 日成交量之和相比
+    /// 指数分析的换手率（HSL）判断：最新一天与前一天的 27 日、3 日成交量之和相比；筹码按档摊分成交量
     /// </summary>
     public class CalculateServiceTests
     {
@@ -195,6 +195,11 @@ namespace EvdeNexDesktop.Tests
             {
                 currency = 2;
                 days_100 = volumes.Select(v => new Dictionary<string, decimal> { { "StockVolume", v } }).ToList();
+            }
+
+            public void Sell(double volume)
+            {
+                CalcVolumeRecursive(ChipDatas, volume);
             }
         }
 
@@ -223,6 +228,20 @@ namespace EvdeNexDesktop.Tests
 
             // 不足 100 天不作判断
             Assert.False(new Series(Volumes(new KeyValuePair<int, decimal>(99, 2000m)).Skip(1)).CalculateHsl(true));
+        }
+
+        [Fact]
+        public void CalcVolumeRecursive_SpreadsTheUnpaidPartAgainUntilNoLevelCanPay()
+        {
+            // 6 分到两档各 3：持有 2 的一档付不起，这 3 再分到同样两档各 1.5，余量不足 1 记为 0
+            Series mixed = new Series(new decimal[0]) { ChipDatas = new Dictionary<decimal, double> { { 10m, 10 }, { 11m, 2 } } };
+            mixed.Sell(6);
+            Assert.Equal(new[] { 5.5, 0 }, mixed.ChipDatas.Values);
+
+            // 10 分到两档各 5：两档都付不起，分配到此为止
+            Series poor = new Series(new decimal[0]) { ChipDatas = new Dictionary<decimal, double> { { 10m, 2 }, { 11m, 2 } } };
+            poor.Sell(10);
+            Assert.Equal(new[] { 2d, 2d }, poor.ChipDatas.Values);
         }
     }
 }
