@@ -6,8 +6,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using WcfClient;
 
-using Doors = Infrastructure;
-
 namespace Model.DatabaseObjects
 {
     /// <summary>
@@ -450,7 +448,7 @@ namespace Model.DatabaseObjects
             //构建SQL
             string sql = DatabaseObject._GetBaseQueryString(options, TABLE_NAME, ID_FIELD);
 
-            List<Dictionary<string, string>> results = DatabaseObject.GetSqlData(Doors.Settings.DesktopDbName, TABLE_NAME, sql);
+            List<Dictionary<string, string>> results = DatabaseObject.GetSqlData(Infrastructure.Settings.DesktopDbName, TABLE_NAME, sql);
 
             List<DatabaseObject_GongZuoTaiZhang> lists = new List<DatabaseObject_GongZuoTaiZhang>();
 
@@ -470,11 +468,11 @@ namespace Model.DatabaseObjects
                     post.IsIndex = i + 1;
 
                     // Empty numeric fields become 0. Status and tablename are copied as they are.
-                    post.TmpId = Doors.StringHelper.IsNullOrWhiteSpace(results[i][DatabaseObject_GongZuoTaiZhang.ID_FIELD]) ? 0 : long.Parse(results[i][DatabaseObject_GongZuoTaiZhang.ID_FIELD]);
-                    post.Template_id = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["template_id"]) ? 0 : long.Parse(results[i]["template_id"]);
-                    post.Duser_id = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["duser_id"]) ? 0 : long.Parse(results[i]["duser_id"]);
-                    post.Agency_id = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["agency_id"]) ? 0 : long.Parse(results[i]["agency_id"]);
-                    post.Division_id = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["division_id"]) ? 0 : long.Parse(results[i]["division_id"]);
+                    post.TmpId = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i][DatabaseObject_GongZuoTaiZhang.ID_FIELD]) ? 0 : long.Parse(results[i][DatabaseObject_GongZuoTaiZhang.ID_FIELD]);
+                    post.Template_id = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["template_id"]) ? 0 : long.Parse(results[i]["template_id"]);
+                    post.Duser_id = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["duser_id"]) ? 0 : long.Parse(results[i]["duser_id"]);
+                    post.Agency_id = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["agency_id"]) ? 0 : long.Parse(results[i]["agency_id"]);
+                    post.Division_id = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["division_id"]) ? 0 : long.Parse(results[i]["division_id"]);
                     post.Ts_created = Convert.ToDateTime(results[i]["ts_created"]);
                     post.Ts_update = Convert.ToDateTime(results[i]["ts_update"]);
                     post.Status = results[i]["status"];

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using WcfClient;
 
-using Doors = Infrastructure;
-
 
 namespace Model.DatabaseObjects
 {

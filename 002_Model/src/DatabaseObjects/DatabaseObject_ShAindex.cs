@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WcfClient;
 
-using Doors = Infrastructure;
-
 namespace Model.DatabaseObjects
 {
     /// <summary>
@@ -252,7 +250,7 @@ namespace Model.DatabaseObjects
 
             // The query orders rows by riqi ascending, so the positions assigned below number the
             // days from oldest to newest.
-            List<Dictionary<string, string>> results = DatabaseObject.GetSqlData(Doors.Settings.DesktopDbName, DatabaseObject_ShAindex.TABLE_NAME, sql);
+            List<Dictionary<string, string>> results = DatabaseObject.GetSqlData(Infrastructure.Settings.DesktopDbName, DatabaseObject_ShAindex.TABLE_NAME, sql);
 
             Dictionary<long, DatabaseObject_ShAindex> lists = new Dictionary<long, DatabaseObject_ShAindex>();
 
@@ -267,16 +265,16 @@ namespace Model.DatabaseObjects
                     post.IsIndex = i + 1;
 
                     // Empty or whitespace fields become 0 instead of reaching Parse.
-                    post.TmpId = Doors.StringHelper.IsNullOrWhiteSpace(results[i][DatabaseObject_ShAindex.ID_FIELD]) ? 0 : long.Parse(results[i][DatabaseObject_ShAindex.ID_FIELD]);
+                    post.TmpId = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i][DatabaseObject_ShAindex.ID_FIELD]) ? 0 : long.Parse(results[i][DatabaseObject_ShAindex.ID_FIELD]);
                     post.RiQi = Convert.ToDateTime(results[i]["riqi"]);
-                    post.StockOpen = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["stock_open"]) ? 0 : double.Parse(results[i]["stock_open"]);
-                    post.StockHigh = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["stock_high"]) ? 0 : double.Parse(results[i]["stock_high"]);
-                    post.StockLow = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["stock_low"]) ? 0 : double.Parse(results[i]["stock_low"]);
-                    post.StockClose = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["stock_close"]) ? 0 : double.Parse(results[i]["stock_close"]);
-                    post.StockVolume = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["stock_volume"]) ? 0 : long.Parse(results[i]["stock_volume"]);
-                    post.StockAmount = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["stock_amount"]) ? 0 : double.Parse(results[i]["stock_amount"]);
-                    post.StockQuotesChange = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["stock_quotes_change"]) ? 0 : double.Parse(results[i]["stock_quotes_change"]);
-                    post.StockCurrency = Doors.StringHelper.IsNullOrWhiteSpace(results[i]["stock_currency"]) ? 0 : double.Parse(results[i]["stock_currency"]);
+                    post.StockOpen = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["stock_open"]) ? 0 : double.Parse(results[i]["stock_open"]);
+                    post.StockHigh = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["stock_high"]) ? 0 : double.Parse(results[i]["stock_high"]);
+                    post.StockLow = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["stock_low"]) ? 0 : double.Parse(results[i]["stock_low"]);
+                    post.StockClose = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["stock_close"]) ? 0 : double.Parse(results[i]["stock_close"]);
+                    post.StockVolume = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["stock_volume"]) ? 0 : long.Parse(results[i]["stock_volume"]);
+                    post.StockAmount = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["stock_amount"]) ? 0 : double.Parse(results[i]["stock_amount"]);
+                    post.StockQuotesChange = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["stock_quotes_change"]) ? 0 : double.Parse(results[i]["stock_quotes_change"]);
+                    post.StockCurrency = Infrastructure.StringHelper.IsNullOrWhiteSpace(results[i]["stock_currency"]) ? 0 : double.Parse(results[i]["stock_currency"]);
                     // Rows are keyed by GetId. Dictionary.Add throws if two rows give the same
                     // key.
                     lists.Add(post.GetId, post);
