@@ -55,27 +55,27 @@ namespace ViewModel.Handlers
                         var days = stockAnalysis2.Days.Where(s => DateTime.Compare(s.RiQi, maxDate) <= 0).ToList();
                         // The first day in load order with Cyq > 0 is the reference day, and the
                         // result is stored on it.
-                        var lastawsd = days.Where(s => s.Cyq > 0).FirstOrDefault();
-                        var lastawsd2 = days.IndexOf(lastawsd) + 1;
+                        var cyqDay = days.Where(s => s.Cyq > 0).FirstOrDefault();
+                        var firstIndex = days.IndexOf(cyqDay) + 1;
                         // The walk runs from the day after the earliest Cyq > 0 day to the last
                         // day on or before maxDate; if that day is the last one, the loop does not
                         // run.
-                        var lastawsd3 = days.Count - 1;
+                        var lastIndex = days.Count - 1;
                         var list = new List<double>();
                         double sum = 0;
                         // Running sum of daily percentage changes, with the peak kept on the Cyq
                         // day. Example: closes 10 → 10.2 → 10.1 give +2 then about −0.98, so sums
                         // 2 and ~1.02, and ShortChange20 = 2.
-                        for (int i = lastawsd2; i <= lastawsd3; i++)
+                        for (int i = firstIndex; i <= lastIndex; i++)
                         {
                             sum = sum + Convert.ToDouble((days[i].StockClose - days[i].StockBeforeClose) / days[i].StockBeforeClose * 100);
                             list.Add(sum);
-                            lastawsd.ShortChange20 = list.Max();
+                            cyqDay.ShortChange20 = list.Max();
                         }
                         var indexAnalyze = DatabaseObject_StockCjdx.GetIndexAnalyzeDateForCjdx(maxDate.Date, 0, 0, 0, 0);
                         // Only shares whose peak cumulative gain after the Cyq day stays under 4
                         // go on to the crossover test.
-                        if (lastawsd.ShortChange20 < 4)
+                        if (cyqDay.ShortChange20 < 4)
                         {
                             // The market index for maxDate must pass its moving-average rule, or
                             // all three of its cjdx, oscillator and turnover rules, before any
@@ -95,7 +95,7 @@ namespace ViewModel.Handlers
                                 if (dKst.Key > dKst2.Key && dKst.Value < dKst2.Value)
                                 {
                                     stockAnalysis.IsSelected = true;
-                                    stockAnalysis.LastDay = lastawsd;
+                                    stockAnalysis.LastDay = cyqDay;
                                 }
                                 // Same crossover test on the averaged series, so either the raw or
                                 // the averaged line crossing selects the share.
@@ -107,7 +107,7 @@ namespace ViewModel.Handlers
                                 if (dKstMa.Key > dKst2Ma.Key && dKstMa.Value < dKst2Ma.Value)
                                 {
                                     stockAnalysis.IsSelected = true;
-                                    stockAnalysis.LastDay = lastawsd;
+                                    stockAnalysis.LastDay = cyqDay;
                                 }
                             }
                         }
