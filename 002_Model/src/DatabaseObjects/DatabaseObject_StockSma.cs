@@ -1470,68 +1470,68 @@ namespace Model.DatabaseObjects
         /// <returns></returns>
         public static DatabaseObject_StockSma GetIndexAnalyzeDateForSma(DateTime startDateTime, int allCount, int hslCount, int kdjCount, int smaCount)
         {
-            DatabaseObject_StockSma new_itme = new DatabaseObject_StockSma();
-            new_itme.Code = "000000";
-            new_itme.Name = "index";
+            DatabaseObject_StockSma indexStock = new DatabaseObject_StockSma();
+            indexStock.Code = "000000";
+            indexStock.Name = "index";
             // Only index days on or before startDateTime.Date are kept. Later rows are dropped so
             // the benchmark matches the analysis date.
-            List<DatabaseObject_ShAindex> __shAIndex = Enumerable.ToList(Enumerable.Where(Enumerable.ToList(DatabaseObject_ShAindex.GetPostForSql(new List<string>(), new List<string>()).Values), w => (DateTime.Compare(w.RiQi, startDateTime.Date) <= 0)));
-            foreach (DatabaseObject_ShAindex item in __shAIndex)
+            List<DatabaseObject_ShAindex> indexDays = Enumerable.ToList(Enumerable.Where(Enumerable.ToList(DatabaseObject_ShAindex.GetPostForSql(new List<string>(), new List<string>()).Values), w => (DateTime.Compare(w.RiQi, startDateTime.Date) <= 0)));
+            foreach (DatabaseObject_ShAindex item in indexDays)
             {
-                DatabaseObject_StockSmaDay new_item = new DatabaseObject_StockSmaDay();
-                new_item.RiQi = item.RiQi;
-                new_item.StockOpen = Convert.ToDecimal(item.StockOpen);
-                new_item.StockHigh = Convert.ToDecimal(item.StockHigh);
-                new_item.StockLow = Convert.ToDecimal(item.StockLow);
-                new_item.StockClose = Convert.ToDecimal(item.StockClose);
+                DatabaseObject_StockSmaDay indexDay = new DatabaseObject_StockSmaDay();
+                indexDay.RiQi = item.RiQi;
+                indexDay.StockOpen = Convert.ToDecimal(item.StockOpen);
+                indexDay.StockHigh = Convert.ToDecimal(item.StockHigh);
+                indexDay.StockLow = Convert.ToDecimal(item.StockLow);
+                indexDay.StockClose = Convert.ToDecimal(item.StockClose);
                 // The previous close is rebuilt from the change percentage as
                 // close*100/(change+100). For example, a close of 3300 with a change of 10% gives
                 // 3000. A change of exactly -100 divides by zero.
-                new_item.StockBeforeClose = Convert.ToDecimal(item.StockClose * 100 / (item.StockQuotesChange + 100));
-                new_item.StockVolume = item.StockVolume;
-                new_item.StockAmount = Convert.ToDecimal(item.StockAmount);
-                new_itme.Days.Add(new_item);
+                indexDay.StockBeforeClose = Convert.ToDecimal(item.StockClose * 100 / (item.StockQuotesChange + 100));
+                indexDay.StockVolume = item.StockVolume;
+                indexDay.StockAmount = Convert.ToDecimal(item.StockAmount);
+                indexStock.Days.Add(indexDay);
             }
             // With no index row on or before the start date there is nothing to calculate, and the
             // index is returned with no flag set.
-            if (__shAIndex.Count == 0)
+            if (indexDays.Count == 0)
             {
-                return new_itme;
+                return indexStock;
             }
-            new_itme.Currency = __shAIndex.LastOrDefault().StockCurrency;
+            indexStock.Currency = indexDays.LastOrDefault().StockCurrency;
 
             // 计算它的状态
-            CalculateSmaService _srcsvc = new CalculateSmaService(new_itme, Enumerable.ToList(Enumerable.Where(new_itme.Days, w => (DateTime.Compare(w.RiQi, startDateTime) <= 0))));
+            CalculateSmaService calculateSmaService = new CalculateSmaService(indexStock, Enumerable.ToList(Enumerable.Where(indexStock.Days, w => (DateTime.Compare(w.RiQi, startDateTime) <= 0))));
             // 计算sma价格位置
-            new_itme.CjdxType = _srcsvc.CalculateCjdxType();
+            indexStock.CjdxType = calculateSmaService.CalculateCjdxType();
             // IsCjdx is computed before the Hsl and Kdj checks because both take it as input. The
             // Sma region check then takes all three, so this order must be kept.
-            new_itme.IsCjdx = _srcsvc.CalculateCjdx();
+            indexStock.IsCjdx = calculateSmaService.CalculateCjdx();
             //计算换手
-            new_itme.IsHsl = _srcsvc.CalculateHsl(new_itme.IsCjdx);
+            indexStock.IsHsl = calculateSmaService.CalculateHsl(indexStock.IsCjdx);
             // 计算Kdj
-            new_itme.IsKdj = _srcsvc.CalculateKdj(new_itme.IsCjdx);
+            indexStock.IsKdj = calculateSmaService.CalculateKdj(indexStock.IsCjdx);
             // 计算所在区域
-            new_itme.IsSma = _srcsvc.CalculateCompareSmaForRegion(new_itme.IsCjdx, new_itme.IsHsl, new_itme.IsKdj);
-            new_itme.Cjdx = _srcsvc.CalculateAverageCjdx();
+            indexStock.IsSma = calculateSmaService.CalculateCompareSmaForRegion(indexStock.IsCjdx, indexStock.IsHsl, indexStock.IsKdj);
+            indexStock.Cjdx = calculateSmaService.CalculateAverageCjdx();
 
             // 单独计算趋势
-            if (!new_itme.IsSma)
+            if (!indexStock.IsSma)
             {
-                new_itme.IsSma = ((new_itme.CjdxType == ShortType.Low || new_itme.CjdxType == ShortType.Mid) && (new_itme.IsCjdx && new_itme.IsHsl && new_itme.IsKdj && _srcsvc.CalculateCordonKdj() && _srcsvc.CalculateCompareSma()) && _srcsvc.CalculateCordonSma());
+                indexStock.IsSma = ((indexStock.CjdxType == ShortType.Low || indexStock.CjdxType == ShortType.Mid) && (indexStock.IsCjdx && indexStock.IsHsl && indexStock.IsKdj && calculateSmaService.CalculateCordonKdj() && calculateSmaService.CalculateCompareSma()) && calculateSmaService.CalculateCordonSma());
             }
             // These fallbacks only upgrade false to true, and only when the caller's count is at
             // least 2 and IsSma is already true. hslCount and smaCount are not used here.
-            if (!new_itme.IsCjdx)
+            if (!indexStock.IsCjdx)
             {
-                new_itme.IsCjdx = (allCount >= 2 && new_itme.IsSma);
+                indexStock.IsCjdx = (allCount >= 2 && indexStock.IsSma);
             }
-            if (!new_itme.IsKdj)
+            if (!indexStock.IsKdj)
             {
-                new_itme.IsKdj = (kdjCount >= 2 && new_itme.IsSma);
+                indexStock.IsKdj = (kdjCount >= 2 && indexStock.IsSma);
             }
 
-            return new_itme;
+            return indexStock;
         }
 
         #endregion
