@@ -287,20 +287,20 @@ namespace ViewModel.Handlers
                 var newStock = new DatabaseObject_StockSma();
                 newStock.load(stock.GetId, null);
                 //关键数据
-                var calculateCjdxService = new CalculateSmaService(newStock, newStock.Days.Where(w => DateTime.Compare(w.RiQi.Date, startDateTime.Date) <= 0).ToList());
-                stock.IsCjdx = calculateCjdxService.CalculateCjdx();
+                var calculateSmaService = new CalculateSmaService(newStock, newStock.Days.Where(w => DateTime.Compare(w.RiQi.Date, startDateTime.Date) <= 0).ToList());
+                stock.IsCjdx = calculateSmaService.CalculateCjdx();
                 // Unlike the cjdx path, the turnover and oscillator checks here are given the
                 // share's own cjdx result.
-                stock.IsHsl = calculateCjdxService.CalculateHsl(stock.IsCjdx);
-                stock.IsKdj = calculateCjdxService.CalculateKdj(stock.IsCjdx);
-                stock.IsSma = calculateCjdxService.CalculateCompareSmaForRegion(stock.IsCjdx, stock.IsHsl, stock.IsKdj);
-                stock.CjdxType = calculateCjdxService.CalculateCjdxType();
-                stock.Cjdx = calculateCjdxService.CalculateAverageCjdx();
+                stock.IsHsl = calculateSmaService.CalculateHsl(stock.IsCjdx);
+                stock.IsKdj = calculateSmaService.CalculateKdj(stock.IsCjdx);
+                stock.IsSma = calculateSmaService.CalculateCompareSmaForRegion(stock.IsCjdx, stock.IsHsl, stock.IsKdj);
+                stock.CjdxType = calculateSmaService.CalculateCjdxType();
+                stock.Cjdx = calculateSmaService.CalculateAverageCjdx();
                 // A Type1 or Type2 share can still pass the average rule through the cordon
                 // checks, but only if all its other rules pass too.
                 if (!stock.IsSma)
                 {
-                    stock.IsSma = (stock.CjdxType == ShortType.Type1 || stock.CjdxType == ShortType.Type2) && (stock.IsCjdx && stock.IsHsl && stock.IsKdj && calculateCjdxService.CalculateCordonKdj() && calculateCjdxService.CalculateCompareSma()) && calculateCjdxService.CalculateCordonSma();
+                    stock.IsSma = (stock.CjdxType == ShortType.Type1 || stock.CjdxType == ShortType.Type2) && (stock.IsCjdx && stock.IsHsl && stock.IsKdj && calculateSmaService.CalculateCordonKdj() && calculateSmaService.CalculateCompareSma()) && calculateSmaService.CalculateCordonSma();
                 }
             }
             //图表数据
