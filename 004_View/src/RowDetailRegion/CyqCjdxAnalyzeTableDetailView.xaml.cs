@@ -51,7 +51,7 @@ namespace View.RowDetailRegion
         /// </summary>
         private void CyqCjdxAnalyzeTableDetailView_Loaded(object sender, RoutedEventArgs e)
         {
-            //PART 2 - Get access to the parent window
+            // Get access to the parent window
             parentWindow = Window.GetWindow(this.Parent);
         }
         #endregion 事件处理

@@ -27,7 +27,7 @@ namespace View.RowDetailRegion
         /// </summary>
         private void PublishSharedDetailView_Loaded(object sender, RoutedEventArgs e)
         {
-            //PART 2 - Get access to the parent window
+            // Get access to the parent window
             parentWindow = Window.GetWindow(this.Parent);
             // This sets the height of the whole hosting window to 500 device-independent pixels,
             // not the height of this control.

@@ -37,7 +37,7 @@ namespace View.RowDetailRegion
         #region 事件处理   
         private void WarningDetailView_Loaded(object sender, RoutedEventArgs e)
         {
-            //PART 2 - Get access to the parent window
+            // Get access to the parent window
             parentWindow = Window.GetWindow(this.Parent);
 
             // Closing this popup in any way other than btnLogin also closes the main window, and
