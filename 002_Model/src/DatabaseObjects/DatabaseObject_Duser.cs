@@ -319,7 +319,7 @@ namespace Model.DatabaseObjects
 
 			foreach (var obj in BuildMultiple(typeof(DatabaseObject_Duser).ToString(), data))
 			{
-				list.Add(obj.Key, (DatabaseObject_Duser)(System.Object)obj.Value);
+				list.Add(obj.Key, (DatabaseObject_Duser)obj.Value);
 			}
 
 
@@ -340,7 +340,7 @@ namespace Model.DatabaseObjects
 			// the id as a string, which is why lookups below use Key.ToString().
 			foreach (var obj in Model.Profile.BuildMultiple(CONNECTIONSTRING, typeof(Model.Profiles.Profile_Duser).ToString(), new System.Collections.Generic.Dictionary<string, List<long>>() { { ID_FIELD, keys } }, ID_FIELD))
 			{
-				redata2.Add(obj.Key, (Model.Profiles.Profile_Duser)(System.Object)obj.Value);
+				redata2.Add(obj.Key, (Model.Profiles.Profile_Duser)obj.Value);
 			};
 			long index3 = 1;
 			foreach (var you in list)

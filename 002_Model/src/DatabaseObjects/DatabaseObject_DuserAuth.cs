@@ -108,7 +108,7 @@ namespace Model.DatabaseObjects
 
         foreach (var obj in BuildMultiple(typeof(DatabaseObject_DuserAuth).ToString(), data))
         {
-            list.Add(obj.Key, (DatabaseObject_DuserAuth)(System.Object)obj.Value);
+            list.Add(obj.Key, (DatabaseObject_DuserAuth)obj.Value);
         }
         return list;
     }

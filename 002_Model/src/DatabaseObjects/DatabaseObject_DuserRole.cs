@@ -110,7 +110,7 @@ namespace Model.DatabaseObjects
 
         foreach (var obj in BuildMultiple(typeof(DatabaseObject_DuserRole).ToString(), data))
         {
-            list.Add(obj.Key, (DatabaseObject_DuserRole)(System.Object)obj.Value);
+            list.Add(obj.Key, (DatabaseObject_DuserRole)obj.Value);
         }
         return list;
     }
