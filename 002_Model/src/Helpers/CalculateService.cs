@@ -603,14 +603,14 @@ namespace Model.Helpers
             List<Dictionary<string, decimal>> days1 = new List<Dictionary<string, decimal>>();
             days1.AddRange(days);
 
-            decimal od = 0;
-            decimal nd = 0;
-            decimal dd = 0;
-            List<decimal> ods = new List<decimal>();
+            decimal k = 0;
+            decimal d = 0;
+            decimal j = 0;
+            List<decimal> kValues = new List<decimal>();
 
             #region 可变数据判断区
             // With 100 days the outer loop runs 94 times, giving one K per day, newest first, in
-            // ods.
+            // kValues.
             while (n < days1.Count)
             {
                 List<Dictionary<string, decimal>> days2 = new List<Dictionary<string, decimal>>();
@@ -632,20 +632,20 @@ namespace Model.Helpers
                 // SMA weights the first element, the newest, with M/N = 1/3 and the smoothed rest
                 // with 2/3.
                 decimal ema = SMA(wrs1, m1, 1);
-                ods.Add(ema);
+                kValues.Add(ema);
                 #endregion
                 days1.RemoveAt(days1.Count - 1);
             }
 
-            // ods is newest first, so its first element is the latest K. When days has 6 or fewer
-            // entries, ods is empty, and SMA on it throws from Average.
-            od = ods.FirstOrDefault();
-            nd = SMA(ods, m2, 1);
+            // kValues is newest first, so its first element is the latest K. When days has 6 or fewer
+            // entries, kValues is empty, and SMA on it throws from Average.
+            k = kValues.FirstOrDefault();
+            d = SMA(kValues, m2, 1);
             // J = 3K − 2D. For example, K 60 and D 50 give J 80.
-            dd = new decimal(3) * od - new decimal(2) * nd;
+            j = new decimal(3) * k - new decimal(2) * d;
             #endregion
 
-            return new List<decimal>() { od, nd, dd };
+            return new List<decimal>() { k, d, j };
         }
 
         /// <summary>
