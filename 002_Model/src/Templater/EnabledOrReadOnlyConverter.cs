@@ -23,14 +23,14 @@ namespace Model.Templater {
             // The menu is found by the column's display name, so that name must match a menu name.
             var menuName = DatabaseObject.GetCnColumnName(_type, p[1]).ToString();
 
-            var vilddulicate = false;
+            var hasPermission = false;
             var menu = DatabaseObject_Menu.getOneMenu(_InitLoginDatabaseObjects.Menus.Values.Where(w => w.Name == menuName).ToList());
             // An unsaved menu leaves permission false, which means disabled or read-only.
             if (menu.isSaved()) {
-                vilddulicate = FormProcessor.ValidateDuserRoleForItem(_columnvalue, menu);
+                hasPermission = FormProcessor.ValidateDuserRoleForItem(_columnvalue, menu);
                 }
-            var readOnly = !vilddulicate;
-            return p[2] == "IsEnabled" ? vilddulicate : readOnly;
+            var readOnly = !hasPermission;
+            return p[2] == "IsEnabled" ? hasPermission : readOnly;
             }
 
         public object ConvertBack(object value, Type targetType, object parameter,

@@ -83,21 +83,21 @@ namespace View.MainRegion
                 // next column, wrapping to column 0 of the next row.
                 e.Handled = true;
                 int colindex = grid.Columns.IndexOf(dataGrid.CurrentColumn);
-                int rowInex = grid.Items.IndexOf(dataGrid.CurrentItem);
+                int rowIndex = grid.Items.IndexOf(dataGrid.CurrentItem);
                 colindex++;
                 if (colindex > (grid.Columns.Count - 1))
                 {
-                    rowInex++;
+                    rowIndex++;
                     colindex = 0;
                     // From the final cell the key is consumed and nothing moves.
-                    if (rowInex > (grid.Items.Count - 1))
+                    if (rowIndex > (grid.Items.Count - 1))
                     {
                         return;
                     }
                 }
                 if (grid.SelectedCells.Count != 0)
                 {
-                    DataGridHelper.SelectCellByIndex(grid, rowInex, colindex);
+                    DataGridHelper.SelectCellByIndex(grid, rowIndex, colindex);
                 }
             }
         }

@@ -87,15 +87,15 @@ namespace View.MainRegion
                 // Enter moves to the next cell: past the last column it wraps to column 0 of the
                 // next row.
                 int colindex = grid.Columns.IndexOf(dataGrid.CurrentColumn);
-                int rowInex = grid.Items.IndexOf(dataGrid.CurrentItem);
+                int rowIndex = grid.Items.IndexOf(dataGrid.CurrentItem);
                 colindex++;
                 if (colindex > (grid.Columns.Count - 1))
                 {
-                    rowInex++;
+                    rowIndex++;
                     colindex = 0;
                     // On the last cell of the last row the key is still swallowed but the current
                     // cell stays put.
-                    if (rowInex > (grid.Items.Count - 1))
+                    if (rowIndex > (grid.Items.Count - 1))
                     {
                         return;
                     }
@@ -103,7 +103,7 @@ namespace View.MainRegion
                 // The move only happens when some cell is already selected.
                 if (grid.SelectedCells.Count != 0)
                 {
-                    DataGridHelper.SelectCellByIndex(grid, rowInex, colindex);
+                    DataGridHelper.SelectCellByIndex(grid, rowIndex, colindex);
                 }
             }
         }

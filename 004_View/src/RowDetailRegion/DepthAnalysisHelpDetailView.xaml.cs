@@ -72,24 +72,24 @@ namespace View.RowDetailRegion
                 FileInfo tempfi = new FileInfo(tempwordFile);
                 if (fi.Exists && tempfi.Exists)
                 {
-                    WordHelper thizWord = new WordHelper(fi.FullName, tempfi.FullName);
+                    WordHelper wordHelper = new WordHelper(fi.FullName, tempfi.FullName);
 
                     // The document is cleared and the cursor moved to its end, so the texts below
                     // appear in the order listed. Headings pass 1 as the fourth argument and body
                     // lines pass 0; all use size 12, black, the same font and left alignment.
-                    thizWord.clearAll();
-                    thizWord.gotoLastLine();
-                    thizWord.gotoLastCharacter();
-                    thizWord.InsertText("功能名称：深度分析", 12, WdColor.wdColorBlack, 1, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
-                    thizWord.InsertText("功能说明：", 12, WdColor.wdColorBlack, 1, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
-                    thizWord.InsertText("在CJDX中低位数据中，对近20个交易日内符合技术指标并涨幅低于4%的数据使用量价背离指标再进行深度分析。", 12, WdColor.wdColorBlack, 0, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
-                    thizWord.InsertText("指标原理：", 12, WdColor.wdColorBlack, 1, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
-                    thizWord.InsertText("1、量和价：KST（量）和 KST（价），KST内部包含了动能指标ROC的应用；", 12, WdColor.wdColorBlack, 0, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
-                    thizWord.InsertText("2、在底部并且上行趋势中缩量上涨即：买卖双方均认同上行趋势，持股待涨。", 12, WdColor.wdColorBlack, 0, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
-                    thizWord.InsertText("注意事项：", 12, WdColor.wdColorBlack, 1, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
-                    thizWord.InsertText("使用时应排除近期大涨后的数据，以排除主力用少量的筹码拉抬股价，以完成出货。", 12, WdColor.wdColorBlack, 0, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
+                    wordHelper.clearAll();
+                    wordHelper.gotoLastLine();
+                    wordHelper.gotoLastCharacter();
+                    wordHelper.InsertText("功能名称：深度分析", 12, WdColor.wdColorBlack, 1, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
+                    wordHelper.InsertText("功能说明：", 12, WdColor.wdColorBlack, 1, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
+                    wordHelper.InsertText("在CJDX中低位数据中，对近20个交易日内符合技术指标并涨幅低于4%的数据使用量价背离指标再进行深度分析。", 12, WdColor.wdColorBlack, 0, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
+                    wordHelper.InsertText("指标原理：", 12, WdColor.wdColorBlack, 1, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
+                    wordHelper.InsertText("1、量和价：KST（量）和 KST（价），KST内部包含了动能指标ROC的应用；", 12, WdColor.wdColorBlack, 0, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
+                    wordHelper.InsertText("2、在底部并且上行趋势中缩量上涨即：买卖双方均认同上行趋势，持股待涨。", 12, WdColor.wdColorBlack, 0, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
+                    wordHelper.InsertText("注意事项：", 12, WdColor.wdColorBlack, 1, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
+                    wordHelper.InsertText("使用时应排除近期大涨后的数据，以排除主力用少量的筹码拉抬股价，以完成出货。", 12, WdColor.wdColorBlack, 0, "楷体", WdParagraphAlignment.wdAlignParagraphLeft);
 
-                    thizWord.SaveAsRTF();
+                    wordHelper.SaveAsRTF();
 
                     // The help view keeps UserManual.xps open while it is shown, so this view
                     // writes and keeps its own file.
@@ -119,9 +119,9 @@ namespace View.RowDetailRegion
         /// </summary>
         private void ConvertWordDocToXPSDoc(string wordFile, string xpsFile)
         {
-            WordHelper thizWord = new WordHelper(wordFile, xpsFile);
+            WordHelper wordHelper = new WordHelper(wordFile, xpsFile);
 
-            thizWord.SaveAsXps();
+            wordHelper.SaveAsXps();
 
             //Load XPS Document
             // The package is kept open in a field so the viewer can load pages on demand.
