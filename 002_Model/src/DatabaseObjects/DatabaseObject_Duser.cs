@@ -335,43 +335,43 @@ namespace Model.DatabaseObjects
 			{
 				keys.Add(obj);
 			}
-			var redata2 = new System.Collections.Generic.Dictionary<string, Model.Profiles.Profile_Duser>();
+			var profiles = new System.Collections.Generic.Dictionary<string, Model.Profiles.Profile_Duser>();
 			// Fetches all profiles in one query for the collected ids. The results are keyed by
 			// the id as a string, which is why lookups below use Key.ToString().
 			foreach (var obj in Model.Profile.BuildMultiple(CONNECTIONSTRING, typeof(Model.Profiles.Profile_Duser).ToString(), new System.Collections.Generic.Dictionary<string, List<long>>() { { ID_FIELD, keys } }, ID_FIELD))
 			{
-				redata2.Add(obj.Key, (Model.Profiles.Profile_Duser)obj.Value);
+				profiles.Add(obj.Key, (Model.Profiles.Profile_Duser)obj.Value);
 			};
-			long index3 = 1;
-			foreach (var you in list)
+			long index = 1;
+			foreach (var entry in list)
 			{
-				you.Value.SelectStatus = new Model.FormProcessors.StatusInForce
+				entry.Value.SelectStatus = new Model.FormProcessors.StatusInForce
 				{
-					Status = you.Value.Status
+					Status = entry.Value.Status
 				};
 				//load profile
-				if (redata2.ContainsKey(you.Key.ToString()))
+				if (profiles.ContainsKey(entry.Key.ToString()))
 				{
-					if (redata2[you.Key.ToString()] != null)
+					if (profiles[entry.Key.ToString()] != null)
 					{
-						list[you.Key].Profile = redata2[you.Key.ToString()];
+						list[entry.Key].Profile = profiles[entry.Key.ToString()];
 					}
 				}
-				list[you.Key].Profile.setId(you.Key);
+				list[entry.Key].Profile.setId(entry.Key);
 				//load auth
-				list[you.Key].Auths = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserAuth>(DatabaseObject_DuserAuth.GetPosts(new Dictionary<string, List<string>> { { "where", new List<string> { $"dusers_auth.duser_id={you.Key.ToString()}" } } }).Values);
+				list[entry.Key].Auths = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserAuth>(DatabaseObject_DuserAuth.GetPosts(new Dictionary<string, List<string>> { { "where", new List<string> { $"dusers_auth.duser_id={entry.Key.ToString()}" } } }).Values);
 				//load roles
-				list[you.Key].Roles = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserRole>(DatabaseObject_DuserRole.GetPosts(new Dictionary<string, List<string>> { { "where", new List<string> { $"dusers_role.duser_id={you.Key.ToString()}" } } }).Values);
+				list[entry.Key].Roles = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserRole>(DatabaseObject_DuserRole.GetPosts(new Dictionary<string, List<string>> { { "where", new List<string> { $"dusers_role.duser_id={entry.Key.ToString()}" } } }).Values);
 				//load files
-				list[you.Key].Files = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserFile>(DatabaseObject_DuserFile.GetPosts(new Dictionary<string, List<string>> { { "where", new List<string> { $"dusers_files.duser_id={you.Key.ToString()}" } } }).Values);
+				list[entry.Key].Files = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserFile>(DatabaseObject_DuserFile.GetPosts(new Dictionary<string, List<string>> { { "where", new List<string> { $"dusers_files.duser_id={entry.Key.ToString()}" } } }).Values);
 				//load notes
-				list[you.Key].Notes = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserNote>(DatabaseObject_DuserNote.GetPosts(new Dictionary<string, List<string>> { { "where", new List<string> { $"dusers_notes.duser_id={you.Key.ToString()}" } } }).Values);
+				list[entry.Key].Notes = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserNote>(DatabaseObject_DuserNote.GetPosts(new Dictionary<string, List<string>> { { "where", new List<string> { $"dusers_notes.duser_id={entry.Key.ToString()}" } } }).Values);
 				
 
 				// IsIndex is a 1-based position that follows the dictionary's enumeration order,
 				// not any database ordering.
-				list[you.Key].IsIndex = index3;
-				index3++;
+				list[entry.Key].IsIndex = index;
+				index++;
 			}
 			
 			return list;
@@ -392,10 +392,10 @@ namespace Model.DatabaseObjects
 				// An empty condition list fetches child rows for all users at once. They are then
 				// matched in memory, so there is one query per child table no matter how many
 				// users there are.
-				List<DatabaseObject_DuserAuth> it01 = DatabaseObject_DuserAuth.GetPostForSql(new List<string>());
-				List<DatabaseObject_DuserRole> it02 = DatabaseObject_DuserRole.GetPostForSql(new List<string>());
-				List<DatabaseObject_DuserFile> it04 = DatabaseObject_DuserFile.GetPostForSql(new List<string>());
-				List<DatabaseObject_DuserNote> it05 = DatabaseObject_DuserNote.GetPostForSql(new List<string>());
+				List<DatabaseObject_DuserAuth> allAuths = DatabaseObject_DuserAuth.GetPostForSql(new List<string>());
+				List<DatabaseObject_DuserRole> allRoles = DatabaseObject_DuserRole.GetPostForSql(new List<string>());
+				List<DatabaseObject_DuserFile> allFiles = DatabaseObject_DuserFile.GetPostForSql(new List<string>());
+				List<DatabaseObject_DuserNote> allNotes = DatabaseObject_DuserNote.GetPostForSql(new List<string>());
 
 
 				for (int i = 0; i < rows.Count; i++)
@@ -429,13 +429,13 @@ namespace Model.DatabaseObjects
 						Status = duser.Status
 					};
 					//load auth
-					duser.Auths = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserAuth>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(it01,w => w.Duser_id == duser.GetId)));
+					duser.Auths = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserAuth>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(allAuths,w => w.Duser_id == duser.GetId)));
 					//load roles
-					duser.Roles = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserRole>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(it02, w => w.Duser_id == duser.GetId)));
+					duser.Roles = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserRole>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(allRoles, w => w.Duser_id == duser.GetId)));
 					//load files
-					duser.Files = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserFile>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(it04, w => w.Duser_id == duser.GetId)));
+					duser.Files = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserFile>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(allFiles, w => w.Duser_id == duser.GetId)));
 					//load notes
-					duser.Notes = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserNote>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(it05, w => w.Duser_id == duser.GetId)));
+					duser.Notes = new System.Collections.ObjectModel.ObservableCollection<DatabaseObject_DuserNote>(System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(allNotes, w => w.Duser_id == duser.GetId)));
 					
 					//load profile
 					duser.Profile.setId(duser.GetId);
