@@ -984,10 +984,10 @@ namespace Model.DatabaseObjects
 
             if (group.Value.Count > 0)
             {
-                List<DatabaseObject_StockSmaDay> ___days = new List<DatabaseObject_StockSmaDay>();
-                // The group's list is copied into ___days, so the filters below never touch the
+                List<DatabaseObject_StockSmaDay> groupDays = new List<DatabaseObject_StockSmaDay>();
+                // The group's list is copied into groupDays, so the filters below never touch the
                 // caller's list.
-                ___days.AddRange(group.Value);
+                groupDays.AddRange(group.Value);
 
                 // 峰位集合
                 Dictionary<KeyValuePair<int, int>, List<string>> maxRanges = new Dictionary<KeyValuePair<int, int>, List<string>>();
@@ -996,19 +996,19 @@ namespace Model.DatabaseObjects
                 // CYQ比例
                 List<KeyValuePair<int, int>> _cyqRatio = new List<KeyValuePair<int, int>>();
 
-                List<DatabaseObject_StockSmaDay> __maxCount = new List<DatabaseObject_StockSmaDay>();
-                List<DatabaseObject_StockSmaDay> __closeCont = new List<DatabaseObject_StockSmaDay>();
-                List<DatabaseObject_StockSmaDay> __CyqCount = new List<DatabaseObject_StockSmaDay>();
-                List<DatabaseObject_StockSmaDay> __resultCount = new List<DatabaseObject_StockSmaDay>();
+                List<DatabaseObject_StockSmaDay> maxVolumeBandDays = new List<DatabaseObject_StockSmaDay>();
+                List<DatabaseObject_StockSmaDay> closeBandDays = new List<DatabaseObject_StockSmaDay>();
+                List<DatabaseObject_StockSmaDay> cyqBandDays = new List<DatabaseObject_StockSmaDay>();
+                List<DatabaseObject_StockSmaDay> risingDays = new List<DatabaseObject_StockSmaDay>();
 
                 // The bins run 0–5, 5–10 … 95–100, which is 20 half-open bins of 5. A day's
                 // MaxVolumePriceProportion, ClosePriceProportion and Cyq fall into at most one bin
                 // each. Values of 100 or more, and negative values, fall into none.
                 for (int a = 0, b = 5; b <= 100; a += 5, b += 5)
                 {
-                    __maxCount = Enumerable.ToList(Enumerable.Where(___days, w => (w.MaxVolumePriceProportion >= a && w.MaxVolumePriceProportion < b)));
-                    __closeCont = Enumerable.ToList(Enumerable.Where(___days, w => (w.ClosePriceProportion >= a && w.ClosePriceProportion < b)));
-                    __CyqCount = Enumerable.ToList(Enumerable.Where(___days, w => (w.Cyq >= a && w.Cyq < b)));
+                    maxVolumeBandDays = Enumerable.ToList(Enumerable.Where(groupDays, w => (w.MaxVolumePriceProportion >= a && w.MaxVolumePriceProportion < b)));
+                    closeBandDays = Enumerable.ToList(Enumerable.Where(groupDays, w => (w.ClosePriceProportion >= a && w.ClosePriceProportion < b)));
+                    cyqBandDays = Enumerable.ToList(Enumerable.Where(groupDays, w => (w.Cyq >= a && w.Cyq < b)));
                     // Only 10, 15 and 20 are handled. Any other analysisDayNumber records no bins,
                     // so all three flags stay false.
                     switch (analysisDayNumber)
@@ -1016,36 +1016,36 @@ namespace Model.DatabaseObjects
                         case 10:
                             // A bin needs at least two sample days before its hit rate counts, so
                             // one lucky day cannot qualify it.
-                            if (__maxCount.Count >= 2)
+                            if (maxVolumeBandDays.Count >= 2)
                             {
-                                __resultCount = Enumerable.ToList(Enumerable.Where(__maxCount, w => (w.ShortChange10 >= shortQuotes)));
+                                risingDays = Enumerable.ToList(Enumerable.Where(maxVolumeBandDays, w => (w.ShortChange10 >= shortQuotes)));
                                 // This is integer percentage arithmetic and truncates. For
                                 // example, 3 hits out of 7 days gives 300/7 = 42, so a cyqRatio of
                                 // 43 rejects the bin.
-                                if (__resultCount.Count * 100 / __maxCount.Count >= cyqRatio)
+                                if (risingDays.Count * 100 / maxVolumeBandDays.Count >= cyqRatio)
                                 {
                                     // Each qualifying bin stores the distinct MaxVolumePriceRange
                                     // labels of the days that met shortQuotes. The stock later has
                                     // to match both the bin and one of these labels.
-                                    maxRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(__resultCount, g => g.MaxVolumePriceRange), s => s.Key)));
+                                    maxRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(risingDays, g => g.MaxVolumePriceRange), s => s.Key)));
                                 }
                             }
 
-                            if (__closeCont.Count >= 2)
+                            if (closeBandDays.Count >= 2)
                             {
-                                // This reuses __resultCount. Each check overwrites it, so the
+                                // This reuses risingDays. Each check overwrites it, so the
                                 // three checks are independent of each other.
-                                __resultCount = Enumerable.ToList(Enumerable.Where(__closeCont, w => (w.ShortChange10 >= shortQuotes)));
-                                if (__resultCount.Count * 100 / __closeCont.Count >= cyqRatio)
+                                risingDays = Enumerable.ToList(Enumerable.Where(closeBandDays, w => (w.ShortChange10 >= shortQuotes)));
+                                if (risingDays.Count * 100 / closeBandDays.Count >= cyqRatio)
                                 {
-                                    closeRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(__resultCount, g => g.ClosePriceRange), s => s.Key)));
+                                    closeRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(risingDays, g => g.ClosePriceRange), s => s.Key)));
                                 }
                             }
 
-                            if (__CyqCount.Count >= 2)
+                            if (cyqBandDays.Count >= 2)
                             {
-                                __resultCount = Enumerable.ToList(Enumerable.Where(__CyqCount, w => (w.ShortChange10 >= shortQuotes)));
-                                if (__resultCount.Count * 100 / __CyqCount.Count >= cyqRatio)
+                                risingDays = Enumerable.ToList(Enumerable.Where(cyqBandDays, w => (w.ShortChange10 >= shortQuotes)));
+                                if (risingDays.Count * 100 / cyqBandDays.Count >= cyqRatio)
                                 {
                                     // For Cyq only the bin is recorded, with no range label. A
                                     // matching bin alone is enough to set IsCyq.
@@ -1054,56 +1054,56 @@ namespace Model.DatabaseObjects
                             }
                             break;
                         case 15:
-                            if (__maxCount.Count >= 2)
+                            if (maxVolumeBandDays.Count >= 2)
                             {
-                                __resultCount = Enumerable.ToList(Enumerable.Where(__maxCount, w => (w.ShortChange15 >= shortQuotes)));
-                                if (__resultCount.Count * 100 / __maxCount.Count >= cyqRatio)
+                                risingDays = Enumerable.ToList(Enumerable.Where(maxVolumeBandDays, w => (w.ShortChange15 >= shortQuotes)));
+                                if (risingDays.Count * 100 / maxVolumeBandDays.Count >= cyqRatio)
                                 {
-                                    maxRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(__resultCount, g => g.MaxVolumePriceRange), s => s.Key)));
+                                    maxRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(risingDays, g => g.MaxVolumePriceRange), s => s.Key)));
                                 }
                             }
 
-                            if (__closeCont.Count >= 2)
+                            if (closeBandDays.Count >= 2)
                             {
-                                __resultCount = Enumerable.ToList(Enumerable.Where(__closeCont, w => (w.ShortChange15 >= shortQuotes)));
-                                if (__resultCount.Count * 100 / __closeCont.Count >= cyqRatio)
+                                risingDays = Enumerable.ToList(Enumerable.Where(closeBandDays, w => (w.ShortChange15 >= shortQuotes)));
+                                if (risingDays.Count * 100 / closeBandDays.Count >= cyqRatio)
                                 {
-                                    closeRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(__resultCount, g => g.ClosePriceRange), s => s.Key)));
+                                    closeRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(risingDays, g => g.ClosePriceRange), s => s.Key)));
                                 }
                             }
 
-                            if (__CyqCount.Count >= 2)
+                            if (cyqBandDays.Count >= 2)
                             {
-                                __resultCount = Enumerable.ToList(Enumerable.Where(__CyqCount, w => (w.ShortChange15 >= shortQuotes)));
-                                if (__resultCount.Count * 100 / __CyqCount.Count >= cyqRatio)
+                                risingDays = Enumerable.ToList(Enumerable.Where(cyqBandDays, w => (w.ShortChange15 >= shortQuotes)));
+                                if (risingDays.Count * 100 / cyqBandDays.Count >= cyqRatio)
                                 {
                                     _cyqRatio.Add(new KeyValuePair<int, int>(a, b));
                                 }
                             }
                             break;
                         case 20:
-                            if (__maxCount.Count >= 2)
+                            if (maxVolumeBandDays.Count >= 2)
                             {
-                                __resultCount = Enumerable.ToList(Enumerable.Where(__maxCount, w => (w.ShortChange20 >= shortQuotes)));
-                                if (__resultCount.Count * 100 / __maxCount.Count >= cyqRatio)
+                                risingDays = Enumerable.ToList(Enumerable.Where(maxVolumeBandDays, w => (w.ShortChange20 >= shortQuotes)));
+                                if (risingDays.Count * 100 / maxVolumeBandDays.Count >= cyqRatio)
                                 {
-                                    maxRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(__resultCount, g => g.MaxVolumePriceRange), s => s.Key)));
+                                    maxRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(risingDays, g => g.MaxVolumePriceRange), s => s.Key)));
                                 }
                             }
 
-                            if (__closeCont.Count >= 2)
+                            if (closeBandDays.Count >= 2)
                             {
-                                __resultCount = Enumerable.ToList(Enumerable.Where(__closeCont, w => (w.ShortChange20 >= shortQuotes)));
-                                if (__resultCount.Count * 100 / __closeCont.Count >= cyqRatio)
+                                risingDays = Enumerable.ToList(Enumerable.Where(closeBandDays, w => (w.ShortChange20 >= shortQuotes)));
+                                if (risingDays.Count * 100 / closeBandDays.Count >= cyqRatio)
                                 {
-                                    closeRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(__resultCount, g => g.ClosePriceRange), s => s.Key)));
+                                    closeRanges.Add(new KeyValuePair<int, int>(a, b), Enumerable.ToList(Enumerable.Select(Enumerable.GroupBy(risingDays, g => g.ClosePriceRange), s => s.Key)));
                                 }
                             }
 
-                            if (__CyqCount.Count >= 2)
+                            if (cyqBandDays.Count >= 2)
                             {
-                                __resultCount = Enumerable.ToList(Enumerable.Where(__CyqCount, w => (w.ShortChange20 >= shortQuotes)));
-                                if (__resultCount.Count * 100 / __CyqCount.Count >= cyqRatio)
+                                risingDays = Enumerable.ToList(Enumerable.Where(cyqBandDays, w => (w.ShortChange20 >= shortQuotes)));
+                                if (risingDays.Count * 100 / cyqBandDays.Count >= cyqRatio)
                                 {
                                     _cyqRatio.Add(new KeyValuePair<int, int>(a, b));
                                 }
