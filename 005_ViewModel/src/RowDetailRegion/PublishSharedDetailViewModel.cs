@@ -87,9 +87,9 @@ namespace ViewModel.RowDetailRegion
                             {
                                 // A repeated file name gets the record id before its extension,
                                 // so every attachment stays listed and downloads under a usable
-                                // name. The value
-                                // is the service path with the record id appended, for example a
-                                // path ending in "annex/" and id 42 give "annex/42".
+                                // name. The value is the service path with the record id
+                                // appended, for example a path ending in "annex/" and id 42 give
+                                // "annex/42".
                                 string annexKey = dicFiles.ContainsKey(_annex.Filename) ? System.IO.Path.GetFileNameWithoutExtension(_annex.Filename) + "(" + _annex.GetId + ")" + System.IO.Path.GetExtension(_annex.Filename) : _annex.Filename;
                                 dicFiles[annexKey] = _annex.ServiceAnnexPath + _annex.GetId;
                             }
