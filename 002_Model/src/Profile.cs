@@ -165,7 +165,7 @@ namespace Model
         public bool Save(bool useTransactions = true)
         {
             bool processed = true;
-            foreach (var kvp in _properties)
+            foreach (var kvp in _properties.ToList())
             {
                 //Insert/update filters
                 Dictionary<string, string> filters = new Dictionary<string, string>(_filters);
@@ -227,7 +227,7 @@ namespace Model
                 }
                 if(kvp.Value["action"] == Profile.ACTION_DELETE)
                 {
-                    unSet(_properties[kvp.Key]["value"]);
+                    _properties.Remove(kvp.Key);
                 }
                 else
                 {

@@ -70,6 +70,30 @@ namespace EvdeNexDesktop.Tests
 
             Assert.Single(NetTcpDatabaseObjectsClient.GetRows(db, Profile_Duser.TABLE_NAME, $"Select profile_key,profile_value from {Profile_Duser.TABLE_NAME} where duser_id = {duserId}"));
         }
+
+        [Fact]
+        public void SaveAfterAClearedKeyIsSaved_SetsTheKeyAgainAndReportsAnEarlierFailedWrite()
+        {
+            long duserId = DateTime.Now.Ticks % 1000000000;
+            Profile_Duser first = new Profile_Duser(duserId);
+            first.PasswordKdy = "k1";
+            Assert.True(first.Save());
+            first.PasswordKdy = "";
+            Assert.True(first.Save());
+            // 删除后再设置同一个键：插入新行
+            first.PasswordKdy = "k2";
+            Assert.True(first.Save());
+            Profile_Duser second = new Profile_Duser(duserId);
+            second.load();
+            Assert.Equal("k2", second.PasswordKdy);
+
+            // 另一实例已删除该行，first 的更新失败；其后的插入成功，Save 仍报告失败
+            second.PasswordKdy = "";
+            Assert.True(second.Save());
+            first.PasswordKdy = "k3";
+            first.PasswordValue = "v3";
+            Assert.False(first.Save());
+        }
     }
 
     /// <summary>
