@@ -197,7 +197,7 @@ namespace Model
                     case ACTION_DELETE:
                         try
                         {
-                            processed = NetTcpDatabaseObjectsClient.DeleteProfile(_connectionString, _table, filters);
+                            processed &= NetTcpDatabaseObjectsClient.DeleteProfile(_connectionString, _table, filters);
                         }
                         catch
                         {
@@ -207,7 +207,7 @@ namespace Model
                     case ACTION_INSERT:
                         try
                         {
-                            processed = NetTcpDatabaseObjectsClient.SaveProfile(_connectionString, _table, filters, "ACTION_INSERT");
+                            processed &= NetTcpDatabaseObjectsClient.SaveProfile(_connectionString, _table, filters, "ACTION_INSERT");
                         }
                         catch
                         {
@@ -217,7 +217,7 @@ namespace Model
                     case ACTION_UPDATE:
                         try
                         {
-                            processed = NetTcpDatabaseObjectsClient.SaveProfile(_connectionString, _table, filters, "ACTION_UPDATE");
+                            processed &= NetTcpDatabaseObjectsClient.SaveProfile(_connectionString, _table, filters, "ACTION_UPDATE");
                         }
                         catch
                         {
@@ -277,7 +277,7 @@ namespace Model
 
                 try
                 {
-                    processed = NetTcpDatabaseObjectsClient.DeleteProfile(_connectionString, _table, filters);
+                    processed &= NetTcpDatabaseObjectsClient.DeleteProfile(_connectionString, _table, filters);
                 }
                 catch
                 {
