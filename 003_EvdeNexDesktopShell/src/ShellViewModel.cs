@@ -239,11 +239,10 @@ namespace EvdeNex_Desktop.Shell
                         ShowMessageHeader.ShowMessage("命令无效:" + menu.Name, MessageBoxButton.OK, MessageBoxImage.Asterisk, "提示信息", true);
                         return;
                     }
-
-                    // Activation only happens here; if GetView found the view directly, it is left
-                    // as it is.
-                    defaultRegin.Activate(objectView);
                 }
+
+                // The view is activated whether GetView found it by name or the fallback did.
+                defaultRegin.Activate(objectView);
             }
         }
 
