@@ -24,6 +24,7 @@ namespace ViewModel.Handlers
 
             selectColumns.Add("SUM(JingZhong) AS v");
             whereStrings.Add(tableName + ".agency_id=" + _InitLoginDatabaseObjects.Duser.Agency_id.ToString());
+            whereStrings.Add(tableName + ".GongQiZhanMingCheng='" + gongQiZhanMingCheng.Replace("'", "''") + "'");
             // The start is pinned to 00:00:00 and the stop to 23:59:59, so both end days are
             // included in full whatever time of day the DateTime values carry.
             whereStrings.Add(tableName + ".ShiJian >= STR_TO_DATE('" + startDateTime.ToString("yyyy-MM-dd 00:00:00") + "', '%Y-%m-%d %H:%i:%s')");
